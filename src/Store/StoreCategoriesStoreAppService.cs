@@ -1,0 +1,44 @@
+using Microsoft.AspNetCore.Authorization;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using QuaviNia.XTime.CMS.Category;
+using QuaviNia.XTime.CMS.Entity;  
+using QuaviNia.XTime.Store.Store.Dtos;   
+using QuaviNia.XTime.CMS.Entity.Dtos;
+using Volo.Abp.Content;
+using QuaviNia.XTime.Common.Extensions;
+using QuaviNia.XTime.Store.Store.Manager;
+using Volo.Abp.Uow;
+using Microsoft.EntityFrameworkCore;
+
+namespace QuaviNia.XTime.Store.Store
+{
+    /// <summary>
+    /// 商家分类表：商家操作 API 实现
+    /// </summary>
+    public class StoreCategoriesStoreAppService : StoreAppService, IStoreCategoriesStoreAppService
+    {
+        private readonly IStoreCategoriesRepository _storeCategoriesRepository;
+        private readonly StoreCategoriesManager _storeCategoriesManager;
+
+        public StoreCategoriesStoreAppService(
+            IStoreCategoriesRepository storeCategoriesRepository, StoreCategoriesManager storeCategoriesManager)
+        {
+            _storeCategoriesRepository = storeCategoriesRepository;
+            _storeCategoriesManager = storeCategoriesManager;
+        }
+
+        [UnitOfWork]
+        public async Task Insert(StoreCategoriesCreateDto input)
+        {
+            var storeCategoryQueryable = await _storeCategoriesRepository.GetQueryableAsync().ConfigureAwait(false);
+            var olds = storeCategoryQueryable.Where(x => x.StoreId == input.StoreId).AsNoTracking().ToList();
+            await _storeCategoriesRepository.DeleteManyAsync(olds, true).ConfigureAwait(false);
+            // 保存新分类
+			if (input.Categories == null || !input.Categories.Any()) return;
+			var newCategories = input.Categories.Select(category => new StoreCategories(CurrentTenant.Id, input.StoreId, category)).ToList();
+			await _storeCategoriesRepository.InsertManyAsync(newCategories).ConfigureAwait(false);
+        }
+    }
+}
