@@ -14,7 +14,10 @@ public class XTimeHostModule : AbpModule
 {
     public override void PreConfigureServices(ServiceConfigurationContext context)
     {
-        PreConfigure<AbpAspNetCoreMvcOptions>(options => options.ConventionalControllers.Create(typeof(StoreApplicationModule).Assembly));
+        // The Store module's app services are served; the other modules' parts in the assembly
+        // are only called by them.
+        PreConfigure<AbpAspNetCoreMvcOptions>(options => options.ConventionalControllers.Create(typeof(StoreApplicationModule).Assembly,
+            setting => setting.TypePredicate = type => type.Namespace?.StartsWith("QuaviNia.XTime.Store") == true));
     }
 
     public override void OnApplicationInitialization(ApplicationInitializationContext context)

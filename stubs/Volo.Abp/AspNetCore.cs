@@ -38,9 +38,21 @@ namespace Volo.Abp.AspNetCore.Mvc
     }
 
     /// <summary>The assemblies served by the conventional API.</summary>
-    public class ConventionalControllerSettingList : List<Assembly>
+    public class ConventionalControllerSettingList : List<ConventionalControllerSetting>
     {
-        public void Create(Assembly assembly, Action<object> optionsAction = null) => Add(assembly);
+        public void Create(Assembly assembly, Action<ConventionalControllerSetting> optionsAction = null)
+        {
+            var setting = new ConventionalControllerSetting { Assembly = assembly };
+            optionsAction?.Invoke(setting);
+            Add(setting);
+        }
+    }
+
+    /// <summary>One served assembly and which of its app services it serves.</summary>
+    public class ConventionalControllerSetting
+    {
+        public Assembly Assembly { get; set; }
+        public Func<Type, bool> TypePredicate { get; set; } = _ => true;
     }
 
     /// <summary>ABP's MVC module: controllers, errors, units of work, tenant and caller.</summary>
@@ -60,19 +72,18 @@ namespace Volo.Abp.AspNetCore.Mvc
                 o.Filters.Add<AbpExceptionFilter>();
                 o.Filters.Add<UnitOfWorkFilter>();
             });
-            mvc.ConfigureApplicationPartManager(m => m.FeatureProviders.Add(new AppServiceControllerFeatureProvider()));
         }
 
         public override void PostConfigureServices(ServiceConfigurationContext context)
         {
             // The served assemblies are named by the modules (PreConfigure), and the controller
             // registrations come after every module's own.
-            foreach (var assembly in context.Services.ExecutePreConfiguredActions<AbpAspNetCoreMvcOptions>().ConventionalControllers)
-                AppServiceControllerFeatureProvider.Assemblies.Add(assembly);
+            var settings = context.Services.ExecutePreConfiguredActions<AbpAspNetCoreMvcOptions>().ConventionalControllers;
             context.Services.AddObjectAccessor<IApplicationBuilder>();
             context.Services.AddMvcCore().ConfigureApplicationPartManager(m =>
             {
-                foreach (var assembly in AppServiceControllerFeatureProvider.Assemblies)
+                m.FeatureProviders.Add(new AppServiceControllerFeatureProvider(settings));
+                foreach (var assembly in settings.Select(x => x.Assembly).Distinct())
                     if (!m.ApplicationParts.OfType<AssemblyPart>().Any(p => p.Assembly == assembly))
                         m.ApplicationParts.Add(new AssemblyPart(assembly));
             }).AddControllersAsServices();
@@ -80,12 +91,10 @@ namespace Volo.Abp.AspNetCore.Mvc
     }
 
     /// <summary>Makes every public app service class of the served assemblies a controller.</summary>
-    public class AppServiceControllerFeatureProvider : ControllerFeatureProvider
+    public class AppServiceControllerFeatureProvider(List<ConventionalControllerSetting> settings) : ControllerFeatureProvider
     {
-        public static HashSet<Assembly> Assemblies { get; } = new();
-
         protected override bool IsController(TypeInfo typeInfo)
-            => Assemblies.Contains(typeInfo.Assembly) && typeof(IApplicationService).IsAssignableFrom(typeInfo)
+            => settings.Any(s => s.Assembly == typeInfo.Assembly && s.TypePredicate(typeInfo)) && typeof(IApplicationService).IsAssignableFrom(typeInfo)
                && typeInfo.IsClass && !typeInfo.IsAbstract && typeInfo.IsPublic && !typeInfo.ContainsGenericParameters;
     }
 
