@@ -18,7 +18,14 @@ public class XTimeDbContext(DbContextOptions<XTimeDbContext> options) : AbpDbCon
 
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
-        foreach (var type in EntityTypes) modelBuilder.Entity(type);
+        // Modules reuse class names (Categories, Articles, Users...): each clash gets its own table,
+        // named after the namespace the class sits in.
+        var clashes = EntityTypes.GroupBy(t => t.Name).Where(g => g.Count() > 1).SelectMany(g => g).ToHashSet();
+        foreach (var type in EntityTypes)
+        {
+            var entity = modelBuilder.Entity(type);
+            if (clashes.Contains(type)) entity.ToTable(type.Namespace!.Replace("QuaviNia.XTime.", "").Replace(".", "") + type.Name);
+        }
         modelBuilder.Entity<IdentityUserRole>().HasKey(x => new { x.UserId, x.RoleId });
         modelBuilder.Entity<IdentityUserOrganizationUnit>().HasKey(x => new { x.UserId, x.OrganizationUnitId });
         modelBuilder.Entity<IdentityUser>().HasMany(x => x.Roles).WithOne().HasForeignKey(x => x.UserId);
