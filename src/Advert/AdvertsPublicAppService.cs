@@ -37,11 +37,11 @@ namespace QuaviNia.XTime.Store.Advert
             var advertsQuery = await _advertsRepository.GetQueryableAsync();
             var storeAdvertsQuery = await _storeAdvertsRepository.GetQueryableAsync();
 
-            // Each store-advert row whose ThirdTypeId equals an advert's Id yields one row, so an
+            // Each store-advert row whose AdvertId equals an advert's Id yields one row, so an
             // advert linked by three such rows appears three times and is counted three times.
             var query = from b in advertsQuery
                         from a in storeAdvertsQuery
-                        where a.ThirdTypeId == b.Id
+                        where a.AdvertId == b.Id
                         select b;
 
             // Counts every match, so it can exceed the page size.

@@ -1,0 +1,54 @@
+using Volo.Abp.Application.Dtos;
+using QuaviNia.XTime.CMS.Enum.Article;
+
+namespace QuaviNia.XTime.Store.Article.Public.Dtos;
+
+/// <summary>
+/// A store article as the public side reads it, with its store.
+/// </summary>
+public class ArticlesDto : AuditedEntityDto<Guid>
+{
+    public Guid ChannelId { get; set; }
+    public string Title { get; set; }
+    public string Thumb { get; set; }
+    public string Code { get; set; }
+    public string Synopsis { get; set; }
+    public DateTime? PublishDate { get; set; }
+    public int Sort { get; set; }
+    public bool IsTop { get; set; }
+    public bool IsHot { get; set; }
+    public ArticleStatus Status { get; set; }
+
+    /// <summary>The publishing store.</summary>
+    public ArticlesDtoStore Store { get; set; }
+}
+
+/// <summary>
+/// The store of an article.
+/// </summary>
+public class ArticlesDtoStore
+{
+    public Guid Id { get; set; }
+    public string Logo { get; set; }
+    public string Name { get; set; }
+}
+
+/// <summary>
+/// One article in the public page of a store's articles.
+/// </summary>
+public class ArticlesPageDto : AuditedEntityDto<Guid>
+{
+    public Guid ChannelId { get; set; }
+    public string Title { get; set; }
+    public string Thumb { get; set; }
+    public string Code { get; set; }
+    public string Synopsis { get; set; }
+    public DateTime? PublishDate { get; set; }
+    public int Sort { get; set; }
+    public bool IsTop { get; set; }
+    public bool IsHot { get; set; }
+    public ArticleStatus Status { get; set; }
+
+    /// <summary>Tags of the article.</summary>
+    public List<QuaviNia.XTime.CMS.Article.Public.Dtos.ArticlesPageDtoTag> Tags { get; set; }
+}
