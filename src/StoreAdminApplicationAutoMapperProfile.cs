@@ -46,10 +46,10 @@ namespace QuaviNia.XTime.Store
             CreateMap<Volo.Abp.Identity.IdentityUser, Volo.Abp.Identity.IdentityUserDto>(MemberList.Source);
             CreateMap<Volo.Abp.Identity.IdentityUser, Site.User.App.Dtos.CurrentUserDto>(MemberList.Source);
 
-            CreateMap<Store.User.StaffInfos, Store.User.Admin.Dtos.StaffInfosDto>(MemberList.Source);
-            CreateMap<Store.User.StaffInfos, Store.User.Admin.Dtos.StaffInfosPageDto>(MemberList.Source);
-            CreateMap<Store.User.StaffInfos, Store.User.Admin.Dtos.StaffInfosCreateResponseDto>(MemberList.Source);
-            CreateMap<Store.User.StaffInfos, Store.User.Admin.Dtos.StaffInfosUpdateResponseDto>(MemberList.Source);
+            CreateMap<User.StaffInfos, User.Admin.Dtos.StaffInfosDto>(MemberList.Source);
+            CreateMap<User.StaffInfos, User.Admin.Dtos.StaffInfosPageDto>(MemberList.Source);
+            CreateMap<User.StaffInfos, User.Admin.Dtos.StaffInfosCreateResponseDto>(MemberList.Source);
+            CreateMap<User.StaffInfos, User.Admin.Dtos.StaffInfosUpdateResponseDto>(MemberList.Source);
 
             CreateMap<Appointment.AppointmentSKUs, Appointment.Admin.Dtos.AppointmentSKUsPageResponseDto>(MemberList.Source);
             CreateMap<Appointment.AppointmentSKUs, Appointment.Admin.Dtos.AppointmentSKUsDto>(MemberList.Source);
