@@ -1,4 +1,5 @@
 using Volo.Abp.Domain.Repositories.EntityFrameworkCore;
+using QuaviNia.XTime.Site.Application;
 using QuaviNia.XTime.Site.Common;
 using QuaviNia.XTime.Site.User;
 
@@ -11,3 +12,7 @@ public class MysteryCodesRepository(XTimeDbContext dbContext, IServiceProvider s
 /// <summary>The inviter relationships.</summary>
 public class UserRelationshipsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
     : EfCoreRepository<XTimeDbContext, UserRelationships, Guid>(dbContext, serviceProvider), IUserRelationshipsRepository;
+
+/// <summary>The application clients.</summary>
+public class ApplicationClientsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, ApplicationClients, Guid>(dbContext, serviceProvider), IApplicationClientsRepository;
