@@ -44,7 +44,7 @@ namespace QuaviNia.XTime.Store
             CreateMap<Store.Users, Store.Admin.Dtos.StoreUsersUpdateResponseDto>(MemberList.Source);
 
             CreateMap<Volo.Abp.Identity.IdentityUser, Volo.Abp.Identity.IdentityUserDto>(MemberList.Source);
-            CreateMap<Volo.Abp.Identity.IdentityUser, Site.User.App.Dtos.CurrentUserDto>(MemberList.Source);
+            CreateMap<Volo.Abp.Identity.IdentityUser, QuaviNia.XTime.Site.User.App.Dtos.CurrentUserDto>(MemberList.Source);
 
             CreateMap<Store.User.StaffInfos, Store.User.Admin.Dtos.StaffInfosDto>(MemberList.Source);
             CreateMap<Store.User.StaffInfos, Store.User.Admin.Dtos.StaffInfosPageDto>(MemberList.Source);

@@ -10,7 +10,6 @@ using QuaviNia.XTime.Site.Store.Admin.Dtos;
 using QuaviNia.XTime.Site.User;
 using QuaviNia.XTime.Site.User.Admin.Dtos;
 using QuaviNia.XTime.Site.User.App.Dtos;
-using QuaviNia.XTime.Store.Admin.Dtos;
 using QuaviNia.XTime.Store.Advert.Store.Dtos;
 using QuaviNia.XTime.Store.Application;
 using QuaviNia.XTime.Store.Application.Store.Dtos;
@@ -32,6 +31,11 @@ public class StoreStoreApplicationAutoMapperProfile : Profile
 {
     public StoreStoreApplicationAutoMapperProfile()
     {
+        // The stores' JSON text of opening hours, phones and e-mails, read into the DTO shapes
+        // wherever a store map below copies those members.
+        CreateMap<string, StoreBusinessHoursDto>().ConvertUsing(s => QuaviNia.XTime.Helper.JsonHelper.Deserialize<StoreBusinessHoursDto>(s) ?? new StoreBusinessHoursDto());
+        CreateMap<string, List<StorePhoneConfigDto>>().ConvertUsing(s => QuaviNia.XTime.Helper.JsonHelper.Deserialize<List<StorePhoneConfigDto>>(s) ?? new List<StorePhoneConfigDto>());
+        CreateMap<string, List<StoreEmailConfigDto>>().ConvertUsing(s => QuaviNia.XTime.Helper.JsonHelper.Deserialize<List<StoreEmailConfigDto>>(s) ?? new List<StoreEmailConfigDto>());
         //StoreUsers
         CreateMap<Users, StoreUsersCurrentDto>(MemberList.Source);
 		
@@ -69,7 +73,7 @@ public class StoreStoreApplicationAutoMapperProfile : Profile
         // registration's configuration is the one that applies, so keep both identical or remove
         // one.
         CreateMap<Customers,StoreCustomersUpdateResponseDto>(MemberList.Source);
-        CreateMap<Categories, CategoriesPageDto>(MemberList.Source);
+        CreateMap<QuaviNia.XTime.Site.Site.Categories, CategoriesPageDto>(MemberList.Source);
         // Bridges the store screens to the shop module's goods DTOs; the store-side request and
         // response shapes must keep member names that match the shop DTOs, since no member is
         // configured explicitly.

@@ -158,7 +158,7 @@ namespace QuaviNia.XTime.Store.Store
             // The user link starts as PendingReview, so GetAsync and UpdateAsync will not see this
             // store until the link reaches Pass.
             var userStore = await _storeUsersManager.CreateAsync(CurrentUser.Id.Value, store.Id, 
-                input.Name, "001", CurrentUser.PhoneNumber,StoreUserStauts.PendingReview);
+                input.Name, "001", CurrentUser.PhoneNumber,UserStatus.PendingReview);
 
             return ObjectMapper.Map<Stores, StoresCreateResponseDto>(store);
         }

@@ -15,30 +15,6 @@ using Volo.Abp.ExceptionHandling;
 using Volo.Abp.Modularity;
 using Volo.Abp.MultiTenancy;
 
-namespace Volo.Abp
-{
-    /// <summary>A rule of the business was broken; answered 400 (403 in ABP) with its code.</summary>
-    public class BusinessException : Exception, IBusinessException, IHasErrorCode, IHasErrorDetails
-    {
-        public string Code { get; set; }
-        public string Details { get; set; }
-        public BusinessException(string code = null, string message = null, string details = null, Exception innerException = null)
-            : base(message, innerException)
-        {
-            Code = code;
-            Details = details;
-        }
-        public BusinessException WithData(string name, object value) { Data[name] = value; return this; }
-    }
-
-    /// <summary>An error whose message is shown to the user as it is.</summary>
-    public class UserFriendlyException : BusinessException, IUserFriendlyException
-    {
-        public UserFriendlyException(string message, string code = null, string details = null, Exception innerException = null)
-            : base(code, message, details, innerException) { }
-    }
-}
-
 namespace Volo.Abp.Authorization
 {
     /// <summary>Authorization failed: 401 for an anonymous caller.</summary>

@@ -1,0 +1,104 @@
+using QuaviNia.XTime.Store.Enum.Store;
+using Volo.Abp.Application.Dtos;
+
+namespace QuaviNia.XTime.Store.Store.App.Dtos;
+
+/// <summary>
+/// The signed-in customer: the user, the stores the user is a customer of and the user's own code.
+/// </summary>
+public class StoreCustomersDto
+{
+    public StoreCustomerUserDto User { get; set; }
+    public List<StoreCustomersStoreDto> Stores { get; set; }
+    public string UserCode { get; set; }
+}
+
+/// <summary>
+/// The user account of a customer.
+/// </summary>
+public class StoreCustomerUserDto : EntityDto<Guid>
+{
+    public string UserName { get; set; }
+    public string Name { get; set; }
+    public string PhoneNumber { get; set; }
+    public string Email { get; set; }
+}
+
+/// <summary>
+/// A store the customer belongs to.
+/// </summary>
+public class StoreCustomersStoreDto : EntityDto<Guid>
+{
+    public Guid ChannelId { get; set; }
+    public string Code { get; set; }
+    public string Name { get; set; }
+    public string Epithet { get; set; }
+    public string Logo { get; set; }
+    public string Thumb { get; set; }
+    public string Image { get; set; }
+    public List<StorePhoneConfigDto> Phone { get; set; }
+    public List<StoreEmailConfigDto> Email { get; set; }
+    public Guid? ProvinceId { get; set; }
+    public Guid? CityId { get; set; }
+    public Guid? CountyId { get; set; }
+    public decimal Longitude { get; set; }
+    public decimal Latitude { get; set; }
+    public string Synopsis { get; set; }
+    public StoreStatus Status { get; set; }
+    public StoreBusinessHoursDto BusinessHours { get; set; }
+    public string Address { get; set; }
+    public int PrincipalType { get; set; }
+    public PrincipalCertStatus PrincipalCertStatus { get; set; }
+    public string PrincipalName { get; set; }
+    public string PrincipalPhone { get; set; }
+    public string PrincipalCertName { get; set; }
+    public string SEOTitle { get; set; }
+    public string SEOKeywords { get; set; }
+    public string SEODescription { get; set; }
+    public DateTime? EstablishmentTime { get; set; }
+    public string Advantage { get; set; }
+    public bool IsTop { get; set; }
+    public bool IsHot { get; set; }
+    public decimal Score { get; set; }
+    public int ViewCount { get; set; }
+    public int ShareCount { get; set; }
+    public int FavoriteCount { get; set; }
+    public int VirtualViewCount { get; set; }
+    public int VirtualShareCount { get; set; }
+    public int VirtualFavoriteCount { get; set; }
+    public decimal MinPrice { get; set; }
+    public decimal MaxPrice { get; set; }
+    public int CarryingCapacity { get; set; }
+    public int Sort { get; set; }
+}
+
+/// <summary>
+/// A store's opening hours, stored as JSON on the store.
+/// </summary>
+public class StoreBusinessHoursDto
+{
+    /// <summary>Open days of the week, 0 = Sunday .. 6 = Saturday.</summary>
+    public List<int> Weekdays { get; set; }
+    /// <summary>Opening time, e.g. "09:00".</summary>
+    public string StartTime { get; set; }
+    /// <summary>Closing time, e.g. "21:00".</summary>
+    public string EndTime { get; set; }
+}
+
+/// <summary>
+/// One of a store's phone numbers, stored in a JSON list on the store.
+/// </summary>
+public class StorePhoneConfigDto
+{
+    public string Name { get; set; }
+    public string Phone { get; set; }
+}
+
+/// <summary>
+/// One of a store's e-mail addresses, stored in a JSON list on the store.
+/// </summary>
+public class StoreEmailConfigDto
+{
+    public string Name { get; set; }
+    public string Email { get; set; }
+}
