@@ -1,12 +1,27 @@
 using Volo.Abp.Domain.Repositories.EntityFrameworkCore;
 using QuaviNia.XTime.Store.Advert;
 using QuaviNia.XTime.Store.Article;
+using QuaviNia.XTime.Store.Store;
 
 namespace QuaviNia.XTime.Store.EntityFrameworkCore;
 
+public class StoresRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, Stores, Guid>(dbContext, serviceProvider), IStoresRepository;
+
+public class StoreInfosRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, StoreInfos, Guid>(dbContext, serviceProvider), IStoreInfosRepository;
+
+public class StoreUsersRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, Users, Guid>(dbContext, serviceProvider), IStoreUsersRepository;
+
+public class StoreCustomersRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, Customers, Guid>(dbContext, serviceProvider), IStoreCustomersRepository;
+
+public class CategoriesRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, Categories>(dbContext, serviceProvider), ICategoriesRepository;
+
+public class StoreCategoriesRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, StoreCategories>(dbContext, serviceProvider), IStoreCategoriesRepository;
+
+public class SiteCategoriesRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, QuaviNia.XTime.Site.Site.Categories, Guid>(dbContext, serviceProvider), QuaviNia.XTime.Store.Site.ICategoriesRepository;
+
 /// <summary>Store-advert link rows.</summary>
 public class StoreAdvertsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
-    : EfCoreRepository<XTimeDbContext, Advert.Adverts>(dbContext, serviceProvider), IStoreAdvertsRepository;
+    : EfCoreRepository<XTimeDbContext, QuaviNia.XTime.Store.Advert.Adverts>(dbContext, serviceProvider), IStoreAdvertsRepository;
 
 /// <summary>The site adverts, as the Store module reads them.</summary>
 public class AdvertsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
@@ -18,4 +33,4 @@ public class AdvertSpacesRepository(XTimeDbContext dbContext, IServiceProvider s
 
 /// <summary>Store-article link rows.</summary>
 public class StoreArticlesRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
-    : EfCoreRepository<XTimeDbContext, Article.Articles>(dbContext, serviceProvider), IStoreArticlesRepository;
+    : EfCoreRepository<XTimeDbContext, QuaviNia.XTime.Store.Article.Articles>(dbContext, serviceProvider), IStoreArticlesRepository;
