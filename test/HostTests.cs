@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Http.Json;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace QuaviNia.XTime.Store.Tests;
 
@@ -22,5 +23,24 @@ public class HostTests(HostFixture host) : IClassFixture<HostFixture>
         var error = await response.Content.ReadFromJsonAsync<ErrorAnswer>();
         Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
         Assert.Contains("Tenant not found", error.Error.Message);
+    }
+}
+
+/// <summary>The three AutoMapper profiles load and read the stored JSON back into lists.</summary>
+public class ProfileTests(HostFixture host) : IClassFixture<HostFixture>
+{
+    [Fact]
+    public async Task StoreJsonFieldsMapBackToLists()
+    {
+        await host.InScopeAsync(sp =>
+        {
+            var mapper = sp.GetRequiredService<Volo.Abp.ObjectMapping.IObjectMapper<StoreApplicationModule>>();
+            var store = (QuaviNia.XTime.Store.Store.Stores)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(QuaviNia.XTime.Store.Store.Stores));
+            typeof(QuaviNia.XTime.Store.Store.Stores).GetProperty("Phone")!.SetValue(store, "[{\"Name\":\"Desk\",\"Phone\":\"123\"}]");
+            var dto = mapper.Map<QuaviNia.XTime.Store.Store.Stores, QuaviNia.XTime.Store.Store.Admin.Dtos.StoresDto>(store);
+            Assert.Equal("123", Assert.Single(dto.Phone).Phone);
+            Assert.Empty(dto.Email);
+            return Task.CompletedTask;
+        });
     }
 }

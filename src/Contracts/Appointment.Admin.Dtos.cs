@@ -121,6 +121,7 @@ public class AppointmentSKUsDtoStore : EntityDto<Guid>
 {
     public string Name { get; set; }
     public string Address { get; set; }
+    public List<QuaviNia.XTime.Store.Store.Admin.Dtos.StorePhoneConfigDto> Phone { get; set; } = new();
 }
 
 /// <summary>Sets a SKU's hot flag.</summary>

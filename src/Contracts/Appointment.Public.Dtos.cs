@@ -98,6 +98,9 @@ public class AppointmentSKUsDtoStore : EntityDto<Guid>
     public List<string> LicenseImages { get; set; } = new();
     public int Status { get; set; }
     public int ResidualTimes { get; set; }
+    public QuaviNia.XTime.Store.Store.Public.Dtos.StoreBusinessHoursDto BusinessHours { get; set; }
+    public List<QuaviNia.XTime.Store.Store.Public.Dtos.StorePhoneConfigDto> Phone { get; set; } = new();
+    public List<QuaviNia.XTime.Store.Store.Public.Dtos.StoreEmailConfigDto> Email { get; set; } = new();
 }
 
 /// <summary>The booking rules of a SKU, as texts.</summary>
