@@ -13,6 +13,7 @@ using QuaviNia.XTime.Store.Application.Store.Dtos;
 using QuaviNia.XTime.Store.Appointment;
 using QuaviNia.XTime.Store.Appointment.Store.Dtos;
 using QuaviNia.XTime.Store.Store;
+using QuaviNia.XTime.Store.Store.Dtos;
 using QuaviNia.XTime.Store.Store.Store.Dtos;
 using QuaviNia.XTime.Store.User;
 using QuaviNia.XTime.Store.User.Store.Dtos;
@@ -128,5 +129,8 @@ public class StoreStoreApplicationAutoMapperProfile : Profile
         CreateMap<Navigations,NavigationsCreateResponseDto>(MemberList.Source);
 		
         CreateMap<Navigations,NavigationsUpdateResponseDto>(MemberList.Source);
+        CreateMap<StoreTopDetails, StoreTopDetailsDto>(MemberList.Source);
+        CreateMap<StoreTopDetailsCreateDto, StoreTopDetails>(MemberList.Source);
+        CreateMap<StoreTopDetailsUpdateDto, StoreTopDetails>(MemberList.Source);
     }
 }

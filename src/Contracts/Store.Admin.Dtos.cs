@@ -326,3 +326,95 @@ public class StoreEmailConfigDto
     public string Name { get; set; }
     public string Email { get; set; }
 }
+
+/// <summary>
+/// Filters of the admin store list: page number (from 1), page size, channel and optional filters.
+/// </summary>
+public class StoresPageRequestDto
+{
+    public int PageIndex { get; set; } = 1;
+    public int PageSize { get; set; } = 10;
+    public Guid? ChannelId { get; set; }
+    public Guid? ProvinceId { get; set; }
+    public Guid? CityId { get; set; }
+    public Guid? CountyId { get; set; }
+    public StoreStatus? Status { get; set; }
+    public bool? IsTop { get; set; }
+    public bool? IsHot { get; set; }
+    public PrincipalCertStatus? PrincipalCertStatus { get; set; }
+    public int? PrincipalType { get; set; }
+    /// <summary>Part of the store name.</summary>
+    public string Keyword { get; set; }
+    /// <summary>A site category the store is listed under.</summary>
+    public Guid? CategoryId { get; set; }
+
+    /// <summary>Rows before the page: (PageIndex - 1) * PageSize.</summary>
+    public int GetSkipCount() => Math.Max(PageIndex - 1, 0) * PageSize;
+}
+
+/// <summary>The hot flag of a store.</summary>
+public class StoresIsHotUpdateDto
+{
+    public bool IsHot { get; set; }
+}
+
+/// <summary>The pinned flag of a store.</summary>
+public class StoresIsTopUpdateDto
+{
+    public bool IsTop { get; set; }
+}
+
+/// <summary>A created store invite code.</summary>
+public class StoreInviteCodeCreateResponseDto
+{
+    public string Code { get; set; }
+}
+
+/// <summary>
+/// Filters of the store users list: page number (from 1), page size and optional filters.
+/// </summary>
+public class StoreUsersPageRequestDto
+{
+    public int PageIndex { get; set; } = 1;
+    public int PageSize { get; set; } = 10;
+    public Guid? StoreId { get; set; }
+    public string StaffNo { get; set; }
+    public string StaffName { get; set; }
+    /// <summary>The identity user's phone number.</summary>
+    public string PhoneNumber { get; set; }
+    public UserStatus? Status { get; set; }
+    public DateTime? StartCreateDate { get; set; }
+    public DateTime? EndCreateDate { get; set; }
+
+    /// <summary>Rows before the page: (PageIndex - 1) * PageSize.</summary>
+    public int GetSkipCount() => Math.Max(PageIndex - 1, 0) * PageSize;
+}
+
+/// <summary>
+/// A store user in the list; Id is the identity user's id.
+/// </summary>
+public class StoreUsersPageResponseDto : EntityDto<Guid>
+{
+    public Guid StoreId { get; set; }
+    public DateTime CreateDate { get; set; }
+    public string StaffName { get; set; }
+    public string StaffNo { get; set; }
+    public string StaffPhone { get; set; }
+    public UserStatus Status { get; set; }
+}
+
+/// <summary>The store a user's link is asked for.</summary>
+public class StoreUsersRequest
+{
+    public Guid StoreId { get; set; }
+}
+
+/// <summary>
+/// A review of a user's link to a store, with the organization units to add the user to.
+/// </summary>
+public class StoreUsersUpdateDto
+{
+    public Guid StoreId { get; set; }
+    public UserStatus Status { get; set; }
+    public List<Guid> Organizations { get; set; } = new();
+}

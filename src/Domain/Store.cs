@@ -252,3 +252,63 @@ public interface ICategoriesRepository : IRepository<Categories> { }
 
 /// <summary>The categories stores are listed under.</summary>
 public interface IStoreCategoriesRepository : IRepository<StoreCategories> { }
+
+/// <summary>
+/// A store's pin-to-top details (JSON text), one row per store.
+/// </summary>
+public class StoreTopDetails : Entity, IMultiTenant
+{
+    public virtual Guid? TenantId { get; protected set; }
+    public virtual Guid StoreId { get; set; }
+    public virtual bool IsPublished { get; set; }
+    /// <summary>JSON text of the details.</summary>
+    public virtual string Details { get; set; }
+
+    protected StoreTopDetails() { }
+
+    public StoreTopDetails(Guid? tenantId, Guid storeId, bool isPublished, string details)
+    {
+        TenantId = tenantId;
+        StoreId = storeId;
+        IsPublished = isPublished;
+        Details = details;
+    }
+
+    public override object[] GetKeys() => new object[] { StoreId };
+}
+
+/// <summary>Key of <see cref="StoreTopDetails"/>: the store.</summary>
+public class StoreTopDetailsConfiguration : IEntityTypeConfiguration<StoreTopDetails>
+{
+    public void Configure(EntityTypeBuilder<StoreTopDetails> builder) => builder.HasKey(x => x.StoreId);
+}
+
+/// <summary>A store's custom attribute (no members read yet).</summary>
+public class StoreAttributes : AggregateRoot<Guid>
+{
+    protected StoreAttributes() { }
+}
+
+/// <summary>A store's bank card (no members read yet).</summary>
+public class StoreBankCards : AggregateRoot<Guid>
+{
+    protected StoreBankCards() { }
+}
+
+/// <summary>An attribute (no members read yet).</summary>
+public class Attributes : AggregateRoot<Guid>
+{
+    protected Attributes() { }
+}
+
+/// <summary>The stores' pin-to-top details.</summary>
+public interface IStoreTopDetailsRepository : IRepository<StoreTopDetails> { }
+
+/// <summary>The stores' custom attributes.</summary>
+public interface IStoreAttributesRepository : IRepository<StoreAttributes, Guid> { }
+
+/// <summary>The stores' bank cards.</summary>
+public interface IStoreBankCardsRepository : IRepository<StoreBankCards, Guid> { }
+
+/// <summary>The attributes.</summary>
+public interface IAttributesRepository : IRepository<Attributes, Guid> { }

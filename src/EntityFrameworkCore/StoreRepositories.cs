@@ -34,3 +34,19 @@ public class AdvertSpacesRepository(XTimeDbContext dbContext, IServiceProvider s
 /// <summary>Store-article link rows.</summary>
 public class StoreArticlesRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
     : EfCoreRepository<XTimeDbContext, QuaviNia.XTime.Store.Article.Articles>(dbContext, serviceProvider), IStoreArticlesRepository;
+
+/// <summary>The stores' pin-to-top details.</summary>
+public class StoreTopDetailsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, StoreTopDetails>(dbContext, serviceProvider), IStoreTopDetailsRepository;
+
+/// <summary>The stores' custom attributes.</summary>
+public class StoreAttributesRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, StoreAttributes, Guid>(dbContext, serviceProvider), IStoreAttributesRepository;
+
+/// <summary>The stores' bank cards.</summary>
+public class StoreBankCardsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, StoreBankCards, Guid>(dbContext, serviceProvider), IStoreBankCardsRepository;
+
+/// <summary>The attributes.</summary>
+public class AttributesRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, Attributes, Guid>(dbContext, serviceProvider), IAttributesRepository;

@@ -9,18 +9,8 @@ using Volo.Abp.Caching;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Guids;
 using Volo.Abp.Users;
-using QuaviNia.XTime.Common;
-using QuaviNia.XTime.Shop.User.Admin.Dtos;
-using QuaviNia.XTime.Shop.Users;
 using QuaviNia.XTime.Site.Exceptions;
-using QuaviNia.XTime.Site.Policies;
-using QuaviNia.XTime.Site.TenantApps;
-using QuaviNia.XTime.Site.User.Admin.Dtos;
-using QuaviNia.XTime.Store.Store.User.Store.Dtos;
 using Volo.Abp.Security.Claims;
-using QuaviNia.XTime.Domain.Shared;
-using QuaviNia.XTime.Shop.Shop;
-using QuaviNia.XTime.Shop.User;
 
 namespace QuaviNia.XTime.Store.Store
 {

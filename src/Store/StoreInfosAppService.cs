@@ -5,18 +5,7 @@ using System.Linq.Expressions;
 using Volo.Abp.Application.Dtos;
 using Volo.Abp.AutoMapper;
 using Volo.Abp.Data;
-using Volo.Abp.ObjectExtending;
 using Volo.Abp.ObjectMapping;
-using QuaviNia.XTime.General;
-using QuaviNia.XTime.General.IDGenerator;
-using QuaviNia.XTime.General.Model;
-using QuaviNia.XTime.Shop.StoreInfos;
-using QuaviNia.XTime.Site.Site_Info;
-using QuaviNia.XTime.Store.Domain.Shared.Entities.Store;
-using QuaviNia.XTime.Store.Store.DataPermission;
-using QuaviNia.XTime.Store.Store.Default.Manager;
-using QuaviNia.XTime.Store.Store.Default.Request;
-using QuaviNia.XTime.Store.Store.Store.Default.Response;
 
 namespace QuaviNia.XTime.Store.Store
 {

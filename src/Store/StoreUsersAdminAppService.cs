@@ -6,38 +6,14 @@ using AutoMapper;
 using Volo.Abp;
 using Volo.Abp.Application.Dtos;
 using Volo.Abp.Application.Services;
-using QuaviNia.XTime.Store.Domain.Store;
 using QuaviNia.XTime.Site.Exceptions;
 using QuaviNia.XTime.Site.Common;
 using QuaviNia.XTime.Site.Common.Dtos;
 using Volo.Abp.Domain.Repositories;
-using QuaviNia.XTime.Store.Core;
-using QuaviNia.XTime.Store.Returns;
-using QuaviNia.XTime.Store.SaleRules;
-using QuaviNia.XTime.Store.ExceptionManages;
 using QuaviNia.XTime.Site.Exceptions;
-using QuaviNia.XTime.Store.SaleRules.Admin.Dtos;
-using QuaviNia.XTime.Store.Inventor;
-using QuaviNia.XTime.Store.Returns.Admin.Dtos;
-using QuaviNia.XTime.Store.ExceptionManages.Admin.Dtos;
 using QuaviNia.XTime.Store.Exceptions;
-using QuaviNia.XTime.Store.Orders;
 using QuaviNia.XTime.Site.User;
-using QuaviNia.XTime.Shop.Returns;
-using QuaviNia.XTime.Company.Statistic;
-using QuaviNia.XTime.Personage.Orders;
-using QuaviNia.XTime.Site.Tools;
-using QuaviNia.XTime.Personage.Statistic;
-using QuaviNia.XTime.Shop.Orders;
-using QuaviNia.XTime.Site.Subject;
-using QuaviNia.XTime.Shop.Dtos.Declare.Admin;
-using QuaviNia.XTime.Site.Enum.Activity;
-using QuaviNia.XTime.Site.Enum.Inventor;
-using QuaviNia.XTime.Site.Activity;
 using QuaviNia.XTime.Store.Store.Admin.Dtos;
-using QuaviNia.XTime.Store.SaleRules.App.Dtos;
-using QuaviNia.XTime.Store.Inventor.Admin.Dtos;
-using QuaviNia.XTime.Store.Goods;
 
 namespace QuaviNia.XTime.Store.Store;
 
@@ -138,11 +114,11 @@ public class StoreUsersAdminAppService : ApplicationService, IStoreUsersAdminApp
 				Value=store.Id.ToString(),
 			}
 			);
-		var code=await _mysteryCodesAdminAppService.InsertAsync(new Site.Common.Admin.Dtos.MysteryCodesCreateDto()
+		var code=await _mysteryCodesAdminAppService.InsertAsync(new QuaviNia.XTime.Site.Common.Admin.Dtos.MysteryCodesCreateDto()
 		{ 
 			UserId=this.CurrentUser.Id,
 			Config=Config,
-			Type=Site.Enum.MysteryCode.MysteryCodeType.StoreCode,
+			Type=QuaviNia.XTime.Site.Enum.MysteryCode.MysteryCodeType.StoreCode,
 		}).ConfigureAwait(false);
 		if (code==null||string.IsNullOrEmpty(code.Code))
 		{
@@ -220,7 +196,7 @@ public class StoreUsersAdminAppService : ApplicationService, IStoreUsersAdminApp
 		{
 			throw new DataNotExistsErrorException(nameof(storeUser));
 		}
-		response.User = ObjectMapper.Map<Volo.Abp.Identity.IdentityUser, Site.User.App.Dtos.CurrentUserDto>(user);
+		response.User = ObjectMapper.Map<Volo.Abp.Identity.IdentityUser, QuaviNia.XTime.Site.User.App.Dtos.CurrentUserDto>(user);
 		var organizationResponse=await _usersAdminAppService.GetCurrentUserOrganizationAsync(storeUser.UserId).ConfigureAwait(false);
 		response.OrganizationUnits = organizationResponse;
 		return response;

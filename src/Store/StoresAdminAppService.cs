@@ -30,7 +30,7 @@ namespace QuaviNia.XTime.Store.Store
         private readonly IStoresRepository _storesRepository;  //门店仓储接口
         private readonly StoresManager _storesManager;          //管理器
         private readonly IStoreCategoriesRepository _storeCategoriesRepository;
-        private readonly ICategoriesRepository _categoriesRepository;
+        private readonly Site.ICategoriesRepository _categoriesRepository;
 
         private readonly IStoreCategoriesStoreAppService _storeCategoriesStoreAppService;
 
@@ -47,7 +47,7 @@ namespace QuaviNia.XTime.Store.Store
             IStoresRepository storesRepository,
             StoresManager storesManager,
             IStoreCategoriesRepository storeCategoriesRepository
-            , ICategoriesRepository categoriesRepository,
+            , Site.ICategoriesRepository categoriesRepository,
             IStoreCategoriesStoreAppService storeCategoriesStoreAppService,
             IStoreInfosRepository storeInfosRepository,
             StoreInfosManager storeInfosManager,
@@ -356,6 +356,7 @@ namespace QuaviNia.XTime.Store.Store
         /// 更新
         /// </summary>
         [Volo.Abp.Uow.UnitOfWork]
+        [Microsoft.AspNetCore.Mvc.HttpPut("api/app/stores-admin/{id}/images")]
         public virtual async Task<StoresUpdateResponseDto> UpdateAsync(Guid id, string thumb, string image)
         {
             var store = await _storesRepository.FirstOrDefaultAsync(x => x.Id == id).ConfigureAwait(false);

@@ -29,7 +29,7 @@ namespace QuaviNia.XTime.Store.Store
         private readonly StoreUsersManager _storeUsersManager;
         private readonly IStoreCategoriesStoreAppService _storeCategoriesStoreAppService;
         private readonly IStoreCategoriesRepository _storeCategoriesRepository;
-        private readonly ICategoriesRepository _categoriesRepository;
+        private readonly Site.ICategoriesRepository _categoriesRepository;
         private IDataFilter _dataFilter;
         private readonly IStoreInfosRepository _storeInfosRepository;
         private readonly StoreInfosManager _storeInfosManager;
@@ -39,7 +39,7 @@ namespace QuaviNia.XTime.Store.Store
             StoreUsersManager storeUsersManager,
             IStoreCategoriesStoreAppService storeCategoriesStoreAppService,
             IStoreCategoriesRepository storeCategoriesRepository,
-            ICategoriesRepository categoriesRepository,
+            Site.ICategoriesRepository categoriesRepository,
             IDataFilter dataFilter,
             IStoreInfosRepository storeInfosRepository,
             StoreInfosManager storeInfosManager)
@@ -83,7 +83,7 @@ namespace QuaviNia.XTime.Store.Store
             {
                 dto.Categories = new List<StoresDtoCategory>();
                 List<Guid> categoryIds=storeCategories.Select(x=>x.CategoryId).ToList();
-                List<Categories> categories =await _categoriesRepository.GetListAsync(x=>categoryIds.Contains(x.Id));
+                List<QuaviNia.XTime.Site.Site.Categories> categories =await _categoriesRepository.GetListAsync(x=>categoryIds.Contains(x.Id));
                 categories.ForEach(x => {
                     dto.Categories.Add(new StoresDtoCategory() 
                     {
@@ -106,7 +106,7 @@ namespace QuaviNia.XTime.Store.Store
             var storeUser=await _storeUsersRepository.FirstOrDefaultAsync(x=>x.UserId==CurrentUser.Id && x.Status==UserStatus.Pass);
             if (storeUser!=null) 
             {
-                throw new UserFriendlyException(nameof(input.Id), "不能重复入驻");
+                throw new UserFriendlyException("不能重复入驻", nameof(input.Id));
             }
             // New stores always start as PendingReview for both store status and owner
             // certification, not top and not hot, with zero counters and sort 0. Phone, Email and
@@ -174,18 +174,18 @@ namespace QuaviNia.XTime.Store.Store
             var storeUser = await _storeUsersRepository.FirstOrDefaultAsync(x => x.UserId == CurrentUser.Id && x.Status == UserStatus.Pass);
             if (storeUser == null)
             {
-                throw new UserFriendlyException(nameof(input.Id), "用户不存在");
+                throw new UserFriendlyException("用户不存在", nameof(input.Id));
             }
             var store = await _storesRepository.FirstOrDefaultAsync(x => x.Id == storeUser.StoreId);
             if (store == null)
             {
-                throw new UserFriendlyException(nameof(store), "店铺不存在");
+                throw new UserFriendlyException("店铺不存在", nameof(store));
             }
             // Once the owner's real-name certification is Audit, the whole edit is refused, so
             // none of the store's fields can change through this method after that point.
             if (store.PrincipalCertStatus==PrincipalCertStatus.Audit) 
             {
-                throw new UserFriendlyException(nameof(store.PrincipalCertStatus), "已实名认证不能修改");
+                throw new UserFriendlyException("已实名认证不能修改", nameof(store.PrincipalCertStatus));
             }
             // Owner identity fields (PrincipalType, PrincipalName, PrincipalCertName) come from
             // input only while certification is Fail or PendingReview. Any other non-Audit status
@@ -204,7 +204,7 @@ namespace QuaviNia.XTime.Store.Store
                     input.PrincipalName, input.PrincipalPhone, input.PrincipalCertName,
                     input.SEOTitle, input.SEODescription, input.SEOKeywords,
                     input.EstablishmentTime, input.Advantage, store.IsTop, store.IsHot,
-                    store.Score, 0, 0, 0,
+                    store.Score, store.VirtualViewCount, store.VirtualShareCount, store.VirtualFavoriteCount,
                     input.MinPrice, input.MaxPrice, input.CarryingCapacity, store.Sort);
             }
             else
@@ -221,7 +221,7 @@ namespace QuaviNia.XTime.Store.Store
                     store.PrincipalName, input.PrincipalPhone, store.PrincipalCertName,
                     input.SEOTitle, input.SEODescription, input.SEOKeywords,
                     input.EstablishmentTime, input.Advantage, store.IsTop, store.IsHot,
-                    store.Score, 0, 0, 0,
+                    store.Score, store.VirtualViewCount, store.VirtualShareCount, store.VirtualFavoriteCount,
                     input.MinPrice, input.MaxPrice, input.CarryingCapacity, store.Sort);
             }
             store = await _storesRepository.UpdateAsync(store);

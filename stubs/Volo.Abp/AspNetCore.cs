@@ -146,7 +146,16 @@ namespace Volo.Abp.AspNetCore.Mvc
             var template = "api/app/" + controllerRoute;
             var id = action.Parameters.FirstOrDefault(p => p.ParameterName.Equals("id", StringComparison.OrdinalIgnoreCase));
             if (id != null && IsSimple(id.ParameterType)) template += "/{" + id.ParameterName + "}";
+            // A composite key gives one route part per key member.
+            else if (id != null) foreach (var p in id.ParameterType.GetProperties()) template += "/{" + char.ToLowerInvariant(p.Name[0]) + p.Name[1..] + "}";
             if (actionName.Length > 0) template += "/" + Kebab(actionName);
+            // An explicit verb attribute on the method (with its route, if it names one) wins.
+            var explicitVerb = action.Attributes.OfType<Microsoft.AspNetCore.Mvc.Routing.HttpMethodAttribute>().FirstOrDefault();
+            if (explicitVerb != null)
+            {
+                verb = explicitVerb.HttpMethods.First();
+                if (explicitVerb.Template != null) template = explicitVerb.Template;
+            }
 
             action.Selectors.Clear();
             var selector = new SelectorModel { AttributeRouteModel = new AttributeRouteModel { Template = template } };
@@ -163,6 +172,7 @@ namespace Volo.Abp.AspNetCore.Mvc
                 var type = Nullable.GetUnderlyingType(parameter.ParameterType) ?? parameter.ParameterType;
                 if (id == parameter && IsSimple(type))
                     parameter.BindingInfo = new BindingInfo { BindingSource = BindingSource.Path };
+                else if (id == parameter) continue; // a composite key binds from its route parts
                 else if (typeof(IFormFile).IsAssignableFrom(type) || HasFormFile(type))
                     parameter.BindingInfo = new BindingInfo { BindingSource = BindingSource.Form };
                 else if (IsSimple(type) || (verb is "GET" or "DELETE"))

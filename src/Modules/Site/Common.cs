@@ -77,8 +77,9 @@ public interface IMysteryCodesAppService : IApplicationService
 }
 
 /// <summary>
-/// Makes unique codes and stores them.
+/// Makes unique codes and stores them; serves the admin, public and signed-in user sides.
 /// </summary>
+[Volo.Abp.DependencyInjection.ExposeServices(typeof(IMysteryCodesAdminAppService), typeof(IMysteryCodesPublicAppService), typeof(IMysteryCodesAppService), typeof(MysteryCodesAppService))]
 public class MysteryCodesAppService(IMysteryCodesRepository repository)
     : ApplicationService, IMysteryCodesAdminAppService, IMysteryCodesPublicAppService, IMysteryCodesAppService
 {
