@@ -128,5 +128,10 @@ public class StoreStoreApplicationAutoMapperProfile : Profile
         CreateMap<Navigations,NavigationsCreateResponseDto>(MemberList.Source);
 		
         CreateMap<Navigations,NavigationsUpdateResponseDto>(MemberList.Source);
+        CreateMap<QuaviNia.XTime.Site.Advert.Adverts, AdvertsDto>(MemberList.Source);
+        CreateMap<QuaviNia.XTime.Site.Advert.Adverts, AdvertsCreateResponseDto>(MemberList.Source);
+        CreateMap<QuaviNia.XTime.Site.Advert.Adverts, AdvertsUpdateResponseDto>(MemberList.Source);
+        CreateMap<AdvertsCreateDto, QuaviNia.XTime.Site.Advert.Adverts>(MemberList.Source);
+        CreateMap<AdvertsUpdateDto, QuaviNia.XTime.Site.Advert.Adverts>(MemberList.Source);
     }
 }

@@ -3,9 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Volo.Abp.Application.Dtos;
 using Volo.Abp.Uow;
-using QuaviNia.XTime.Advert.Dtos;
 using QuaviNia.XTime.Store.Advert.Public.Dtos;
-using QuaviNia.XTime.Store.BaseInformation;
 
 namespace QuaviNia.XTime.Store.Advert
 {

@@ -99,11 +99,11 @@ public class AdvertsStoreAppService : StoreAppService, IAdvertsStoreAppService
     [UnitOfWork]
     public async Task<AdvertsUpdateResponseDto> UpdateAsync(Guid id, AdvertsUpdateDto input)
     {
-        var storeUser = await _storeUsersRepository.FirstOrDefaultAsync(x => x.UserId == CurrentUser.Id) ?? throw new DataNotExistsErrorException(nameof(storeUser));
+        var storeUser = await _storeUsersRepository.FirstOrDefaultAsync(x => x.UserId == CurrentUser.Id) ?? throw new DataNotExistsErrorException("storeUser");
 
         // The store id is part of the lookup. A banner owned by another store therefore fails as
         // not found rather than as a store mismatch.
-        var storeAdvert = await _storeAdvertsRepository.FirstOrDefaultAsync(x => x.AdvertId == id && x.StoreId == storeUser.StoreId) ?? throw new DataNotExistsErrorException(nameof(storeAdvert));
+        var storeAdvert = await _storeAdvertsRepository.FirstOrDefaultAsync(x => x.AdvertId == id && x.StoreId == storeUser.StoreId) ?? throw new DataNotExistsErrorException("storeAdvert");
 
 
         var response = await _advertsAdminAppService.UpdateAsync(id, input);
@@ -113,7 +113,7 @@ public class AdvertsStoreAppService : StoreAppService, IAdvertsStoreAppService
     [UnitOfWork]
     public async Task<AdvertsCreateResponseDto> CreateAsync(AdvertsCreateDto input)
     {
-        var storeUser = await _storeUsersRepository.FirstOrDefaultAsync(x => x.UserId == CurrentUser.Id) ?? throw new DataNotExistsErrorException(nameof(storeUser));
+        var storeUser = await _storeUsersRepository.FirstOrDefaultAsync(x => x.UserId == CurrentUser.Id) ?? throw new DataNotExistsErrorException("storeUser");
 
         var response = await _advertsAdminAppService.InsertAsync(input);
 
@@ -126,7 +126,7 @@ public class AdvertsStoreAppService : StoreAppService, IAdvertsStoreAppService
     [UnitOfWork]
     public async Task<PagedResultDto<AdvertsPageDto>> GetPageAsync(AdvertsPageRequestDto input)
     {
-        var storeUser = await _storeUsersRepository.FirstOrDefaultAsync(x => x.UserId == CurrentUser.Id) ?? throw new DataNotExistsErrorException(nameof(storeUser));
+        var storeUser = await _storeUsersRepository.FirstOrDefaultAsync(x => x.UserId == CurrentUser.Id) ?? throw new DataNotExistsErrorException("storeUser");
 
         var pagedAndSortedResultRequestDto = new PagedAndSortedResultRequestDto
         {

@@ -6,6 +6,7 @@ using Volo.Abp;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Uow;
 using QuaviNia.XTime.Store.Store;
+using QuaviNia.XTime.Site.Application;
 using QuaviNia.XTime.Store.Application.Store.Dtos;
 namespace QuaviNia.XTime.Store.Application
 {

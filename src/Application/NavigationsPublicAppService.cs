@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Volo.Abp.Application.Dtos;
 using Volo.Abp.Domain.Repositories;
 using QuaviNia.XTime.Store.Store;
+using QuaviNia.XTime.Site.Application;
 using QuaviNia.XTime.Store.Application.Public.Dtos;
 using QuaviNia.XTime.Site.Exceptions;
 using QuaviNia.XTime.Store.Application.Manager;

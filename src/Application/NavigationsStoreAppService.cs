@@ -6,6 +6,7 @@ using Volo.Abp;
 using Volo.Abp.Application.Dtos;
 using Volo.Abp.Domain.Repositories;
 using QuaviNia.XTime.Store.Store;
+using QuaviNia.XTime.Site.Application;
 using QuaviNia.XTime.Store.Application.Store.Dtos;
 using QuaviNia.XTime.Site.Exceptions;
 using QuaviNia.XTime.Store.Application.Manager;
@@ -117,7 +118,7 @@ namespace QuaviNia.XTime.Store.Application
                 input.ICO,
                 input.Url,
                 input.Parameter,
-                input.Parameter,
+                input.Permission,
                 input.PageFilePath,
                 input.TargetType,
                 input.IsShow,
@@ -194,8 +195,8 @@ namespace QuaviNia.XTime.Store.Application
             navigation = await _navigationsManager.UpdateParentIdAsync(navigation, input.ParentId).ConfigureAwait(false);
             var sameLayerNavigations = await _navigationsRepository.GetListAsync(
                 x =>
-                    x.ParentId == input.ParentId && x.SiteId == navigation.SiteId &&
-                    x.ApplicationId == navigation.ApplicationId).ConfigureAwait(false);
+                    x.ParentId == input.ParentId && x.StoreId == navigation.StoreId &&
+                    x.ApplicationClientId == navigation.ApplicationClientId).ConfigureAwait(false);
             var sameLayerCount = sameLayerNavigations.Count();
             if (sameLayerNavigations.Any())
             {

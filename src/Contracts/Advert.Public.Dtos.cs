@@ -32,3 +32,10 @@ public class AdvertsPageResponseDto : AuditedEntityDto<Guid>
     public int StopValue { get; set; }
     public Guid? StoreId { get; set; }
 }
+
+/// <summary>
+/// A page request for the store adverts.
+/// </summary>
+public class AdvertsPageRequestDto : PagedResultRequestDto
+{
+}

@@ -11,8 +11,6 @@ public class Navigations : AggregateRoot<Guid>
 {
     public Guid StoreId { get; set; }
     public Guid ApplicationClientId { get; set; }
-    public Guid? SiteId { get; set; }
-    public Guid? ApplicationId { get; set; }
     public Guid? ParentId { get; set; }
     public string Title { get; set; }
     public string Code { get; set; }

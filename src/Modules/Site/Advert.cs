@@ -1,4 +1,7 @@
+using QuaviNia.XTime.Site.Advert.Admin.Dtos;
+using Volo.Abp.Application.Services;
 using Volo.Abp.Domain.Entities.Auditing;
+using Volo.Abp.Domain.Repositories;
 
 namespace QuaviNia.XTime.Site.Advert;
 
@@ -106,5 +109,52 @@ public class AdvertSpaces : CreationAuditedAggregateRoot<Guid>
         ApplicationClientId = applicationClientId;
         SiteId = siteId;
         AdvertSpaceName = advertSpaceName;
+    }
+}
+
+/// <summary>
+/// Admin side of the site adverts: read, create, change and delete one advert.
+/// </summary>
+public interface IAdvertsAdminAppService : IApplicationService
+{
+    Task<AdvertsDto> GetAsync(Guid id);
+
+    Task DeleteAsync(Guid id);
+
+    Task<AdvertsUpdateResponseDto> UpdateAsync(Guid id, AdvertsUpdateDto input);
+
+    Task<AdvertsCreateResponseDto> InsertAsync(AdvertsCreateDto input);
+}
+
+/// <summary>
+/// Keeps the site adverts. A missing advert answers as not found.
+/// </summary>
+public class AdvertsAdminAppService(IRepository<Adverts, Guid> repository) : ApplicationService, IAdvertsAdminAppService
+{
+    public virtual async Task<AdvertsDto> GetAsync(Guid id)
+    {
+        var advert = await repository.GetAsync(id).ConfigureAwait(false);
+        return ObjectMapper.Map<Adverts, AdvertsDto>(advert);
+    }
+
+    public virtual async Task DeleteAsync(Guid id)
+    {
+        var advert = await repository.GetAsync(id).ConfigureAwait(false);
+        await repository.DeleteAsync(advert).ConfigureAwait(false);
+    }
+
+    public virtual async Task<AdvertsUpdateResponseDto> UpdateAsync(Guid id, AdvertsUpdateDto input)
+    {
+        var advert = await repository.GetAsync(id).ConfigureAwait(false);
+        ObjectMapper.Map(input, advert);
+        advert = await repository.UpdateAsync(advert, autoSave: true).ConfigureAwait(false);
+        return ObjectMapper.Map<Adverts, AdvertsUpdateResponseDto>(advert);
+    }
+
+    public virtual async Task<AdvertsCreateResponseDto> InsertAsync(AdvertsCreateDto input)
+    {
+        var advert = ObjectMapper.Map(input, new Adverts(GuidGenerator.Create()));
+        advert = await repository.InsertAsync(advert, autoSave: true).ConfigureAwait(false);
+        return ObjectMapper.Map<Adverts, AdvertsCreateResponseDto>(advert);
     }
 }
