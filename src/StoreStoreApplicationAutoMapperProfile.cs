@@ -132,5 +132,10 @@ public class StoreStoreApplicationAutoMapperProfile : Profile
         CreateMap<StoreTopDetails, StoreTopDetailsDto>(MemberList.Source);
         CreateMap<StoreTopDetailsCreateDto, StoreTopDetails>(MemberList.Source);
         CreateMap<StoreTopDetailsUpdateDto, StoreTopDetails>(MemberList.Source);
+        CreateMap<QuaviNia.XTime.Site.Advert.Adverts, AdvertsDto>(MemberList.Source);
+        CreateMap<QuaviNia.XTime.Site.Advert.Adverts, AdvertsCreateResponseDto>(MemberList.Source);
+        CreateMap<QuaviNia.XTime.Site.Advert.Adverts, AdvertsUpdateResponseDto>(MemberList.Source);
+        CreateMap<AdvertsCreateDto, QuaviNia.XTime.Site.Advert.Adverts>(MemberList.Source);
+        CreateMap<AdvertsUpdateDto, QuaviNia.XTime.Site.Advert.Adverts>(MemberList.Source);
     }
 }
