@@ -326,3 +326,168 @@ public class StoreEmailConfigDto
     public string Name { get; set; }
     public string Email { get; set; }
 }
+
+/// <summary>A store's BaoFu account application for one application client.</summary>
+public class StoreBfAccountCreateRequestDto
+{
+    public Guid StoreId { get; set; }
+    public Guid ClientId { get; set; }
+    public string OrgNo { get; set; }
+    public string TerminalNo { get; set; }
+    public string LoginNo { get; set; }
+    public string Email { get; set; }
+    public string ContactMobile { get; set; }
+    public string MerchantName { get; set; }
+    public string CorporateName { get; set; }
+    public string CorporateIdCard { get; set; }
+    public string RegNo { get; set; }
+}
+
+/// <summary>The store's application record id.</summary>
+public class StoreBfAccountCreateResponseDto
+{
+    public Guid RegisterId { get; set; }
+}
+
+/// <summary>Changed applicant details of a store's application (its record id).</summary>
+public class StoreBfAccountModifyRequestDto
+{
+    public Guid RegisterId { get; set; }
+    public string Email { get; set; }
+    public string ContactMobile { get; set; }
+    public string MerchantName { get; set; }
+    public string CorporateName { get; set; }
+    public string CorporateIdCard { get; set; }
+    public string RegNo { get; set; }
+}
+
+/// <summary>Filters of the store application page: Guid.Empty and Audit mean no filter.</summary>
+public class StoreBfAccountRegisterPageRequestDto : PagedAndSortedResultRequestDto
+{
+    public Guid StoreTenantId { get; set; }
+    public Guid StoreId { get; set; }
+    public Guid ApplicationClientId { get; set; }
+    public BfAccountRegisterStatus BfAccountRegisterStatus { get; set; }
+}
+
+/// <summary>A store application with its store and client names.</summary>
+public class StoreBfAccountRegisterPageResponseDto : EntityDto<Guid>
+{
+    public Guid? TenantId { get; set; }
+    public string TenantName { get; set; }
+    public Guid StoreId { get; set; }
+    public string StoreCode { get; set; }
+    public string StoreName { get; set; }
+    public Guid ApplicationClientId { get; set; }
+    public string ApplicationClientName { get; set; }
+    public Guid RegisterId { get; set; }
+    public Guid PaymentChannelId { get; set; }
+    public BfAccountRegisterStatus Status { get; set; }
+    public DateTime CreationTime { get; set; }
+}
+
+/// <summary>The provider application behind a store's application.</summary>
+public class StoreBfAccountDto : EntityDto<Guid>
+{
+    public string OrgNo { get; set; }
+    public string MerchantNo { get; set; }
+    public string TerminalNo { get; set; }
+    public string LoginNo { get; set; }
+    public string Email { get; set; }
+    public string ContactMobile { get; set; }
+    public string MerchantName { get; set; }
+    public string ApplyNo { get; set; }
+    public string CorporateName { get; set; }
+    public string CorporateIdCard { get; set; }
+    public string RegNo { get; set; }
+    public string ContractNo { get; set; }
+    public bool IsOpenAccount { get; set; }
+    public bool IsUpload { get; set; }
+    public bool AuthResult { get; set; }
+    public bool PayResult { get; set; }
+    public DateTime CreationTime { get; set; }
+}
+
+/// <summary>A merchant's BaoFu account application.</summary>
+public class StoreBfMerchantCreateRequestDto
+{
+    public string OrgNo { get; set; }
+    public string TerminalNo { get; set; }
+    public string LoginNo { get; set; }
+    public string Email { get; set; }
+    public string ContactMobile { get; set; }
+    public string MerchantName { get; set; }
+    public string CorporateName { get; set; }
+    public string CorporateIdCard { get; set; }
+    public string RegNo { get; set; }
+}
+
+/// <summary>An accepted application and its register id.</summary>
+public class StoreBfMerchantCreateResponseDto
+{
+    public bool Result { get; set; }
+    public Guid RegisterId { get; set; }
+}
+
+/// <summary>The application's documents (form uploads): licence, ID card front and back.</summary>
+public class StoreBfMerchantCreateUploadRequestDto
+{
+    public Guid RegisterId { get; set; }
+    public string Email { get; set; }
+    public Microsoft.AspNetCore.Http.IFormFile BusinessLicense { get; set; }
+    public Microsoft.AspNetCore.Http.IFormFile LegalPersonIdCardFront { get; set; }
+    public Microsoft.AspNetCore.Http.IFormFile LegalPersonIdCardBack { get; set; }
+}
+
+/// <summary>Whether the documents were taken.</summary>
+public class StoreBfMerchantCreateUploadResponseDto
+{
+    public bool Result { get; set; }
+}
+
+/// <summary>A merchant filing: the register and the filed content.</summary>
+public class StoreBfMerchantReportRequestDto
+{
+    public Guid RegisterId { get; set; }
+    public string BizContent { get; set; }
+}
+
+/// <summary>The filing's state, SimId and report id.</summary>
+public class StoreBfMerchantReportResponseDto
+{
+    public bool Result { get; set; }
+    public string State { get; set; }
+    public string SimId { get; set; }
+    public Guid ReportId { get; set; }
+}
+
+/// <summary>Binds a mini-program (AuthContent: its app id) to a filing.</summary>
+public class StoreBfMerchantAuthBindRequestDto
+{
+    public Guid ReportId { get; set; }
+    public string AuthContent { get; set; }
+}
+
+/// <summary>Whether the binding was taken.</summary>
+public class StoreBfMerchantAuthBindResponseDto
+{
+    public bool Result { get; set; }
+}
+
+/// <summary>The BaoFu settings (BfAccountConfig.Config): key, certificate and the provider's endpoint URLs.</summary>
+public class BfPaymentConfigDto
+{
+    public string PfxFileName { get; set; }
+    public string PrivatePW { get; set; }
+    public string CerFileName { get; set; }
+    /// <summary>Account application.</summary>
+    public string AORurl { get; set; }
+    /// <summary>Document upload.</summary>
+    public string AOUurl { get; set; }
+    /// <summary>Merchant filing.</summary>
+    public string MRCurl { get; set; }
+    /// <summary>Authorisation binding.</summary>
+    public string RABurl { get; set; }
+    /// <summary>Filing query.</summary>
+    public string MRQurl { get; set; }
+}

@@ -102,3 +102,16 @@ public class StoreEmailConfigDto
     public string Name { get; set; }
     public string Email { get; set; }
 }
+
+/// <summary>A store payment channel's settings (PaymentChannels.Config).</summary>
+public class StorePaymentChannelsConfigDto
+{
+    public string ApiUrl { get; set; }
+    public string MerId { get; set; }
+    public string TerId { get; set; }
+    public string PfxFileName { get; set; }
+    public string PrivatePw { get; set; }
+    public string CerFileName { get; set; }
+    public string SubMchId { get; set; }
+    public string SharingMerId { get; set; }
+}

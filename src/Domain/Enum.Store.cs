@@ -38,3 +38,26 @@ public enum UserStatus
     /// <summary>Refused on review.</summary>
     Fail = 2
 }
+
+/// <summary>State of a store's BaoFu account application.</summary>
+public enum BfAccountRegisterStatus
+{
+    /// <summary>Applied, waiting for the provider.</summary>
+    Audit = 0,
+
+    /// <summary>Account opened.</summary>
+    Success = 1,
+
+    /// <summary>Refused by the provider.</summary>
+    Failure = 2
+}
+
+/// <summary>State of a store's payment channel.</summary>
+public enum PaymentChannelStatus
+{
+    /// <summary>Not in use.</summary>
+    Invalid = 0,
+
+    /// <summary>In use.</summary>
+    Effective = 1
+}

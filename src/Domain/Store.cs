@@ -79,6 +79,9 @@ public class Stores : AggregateRoot<Guid>
     public virtual void SetImage(string image) => Image = image;
 
     public virtual void SetThumb(string thumb) => Thumb = thumb;
+
+    /// <summary>Who holds the store (shown as its tenant's name).</summary>
+    public virtual string Holder { get; internal set; }
 }
 
 /// <summary>

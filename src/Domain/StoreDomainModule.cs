@@ -1,3 +1,5 @@
+using Microsoft.Extensions.DependencyInjection;
+using QuaviNia.XTime.Common.Helper;
 using Volo.Abp.Modularity;
 
 namespace QuaviNia.XTime.Store;
@@ -7,4 +9,9 @@ namespace QuaviNia.XTime.Store;
 /// </summary>
 public class StoreDomainModule : AbpModule
 {
+    public override void ConfigureServices(ServiceConfigurationContext context)
+    {
+        // Static callers read the host's settings through ConfigHelper.
+        ConfigHelper.Configuration = context.Services.GetConfiguration();
+    }
 }

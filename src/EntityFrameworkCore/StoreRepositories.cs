@@ -34,3 +34,13 @@ public class AdvertSpacesRepository(XTimeDbContext dbContext, IServiceProvider s
 /// <summary>Store-article link rows.</summary>
 public class StoreArticlesRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
     : EfCoreRepository<XTimeDbContext, QuaviNia.XTime.Store.Article.Articles>(dbContext, serviceProvider), IStoreArticlesRepository;
+
+public class BfAccountConfigRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, BfAccountConfig, Guid>(dbContext, serviceProvider), IBfAccountConfigRepository;
+
+public class BfMerchantRegisterRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, BfMerchantRegister, Guid>(dbContext, serviceProvider), IBfMerchantRegisterRepository;
+
+public class BfMerchantReportRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, BfMerchantReport, Guid>(dbContext, serviceProvider), IBfMerchantReportRepository;
+
+public class StoreBfAccountRegisterRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, BfAccountRegister, Guid>(dbContext, serviceProvider), IStoreBfAccountRegisterRepository;
+
+public class StorePaymentChannelsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, PaymentChannels, Guid>(dbContext, serviceProvider), IStorePaymentChannelsRepository;

@@ -21,7 +21,6 @@ using QuaviNia.XTime.Shop.Service.Dto.Admin;
 using QuaviNia.XTime.Shop.Service.Manager;
 using QuaviNia.XTime.Site.Application;
 using QuaviNia.XTime.Site.Application.Admin.Dtos;
-using QuaviNia.XTime.Site.Domain;
 using QuaviNia.XTime.Store.Enum.Store;
 using QuaviNia.XTime.Store.Site;
 using QuaviNia.XTime.Store.Store.Admin.Dtos;
@@ -143,6 +142,7 @@ public class StoreBfAccountAdminService: ApplicationService,IStoreBfAccountAdmin
     /// </summary>
     /// <param name="registerId"></param>
     [AllowAnonymous]
+    [Microsoft.AspNetCore.Mvc.HttpPost("api/store/admin/bf-account/register-call-back/{registerId}")]
     public async Task OpenNotifyAsync(string registerId)
     {
         try
@@ -199,7 +199,7 @@ public class StoreBfAccountAdminService: ApplicationService,IStoreBfAccountAdmin
                 await _httpContextAccessor.HttpContext.Response.WriteAsync("OK").ConfigureAwait(false);
                 return;
             }
-            var bfAccountConfig = await _bfAccountConfigRepository.FindAsync(x => x.MemberId == bfMerchantRegister.MemberId && x.TerminalId == bfMerchantRegister.TerminalId).ConfigureAwait(false);
+            var bfAccountConfig = await _bfAccountConfigRepository.FindAsync(x => x.MerchantNo == bfMerchantRegister.MerchantNo && x.TerminalNo == bfMerchantRegister.TerminalNo).ConfigureAwait(false);
             // The certificate file named in the account config for this member and terminal is
             // what decrypts the notification; no null check guards the config, so a missing one
             // throws and ends in the catch with 500 "FAIL".
@@ -235,8 +235,8 @@ public class StoreBfAccountAdminService: ApplicationService,IStoreBfAccountAdmin
                         var paymentConfigDto = new StorePaymentChannelsConfigDto()
                         {
                             ApiUrl = bfAccountConfigDto.PayApiUrl,
-                            MerId = bfMerchantRegister.MemberId,
-                            TerId = bfMerchantRegister.TerminalId,
+                            MerId = bfMerchantRegister.MerchantNo,
+                            TerId = bfMerchantRegister.TerminalNo,
                             PfxFileName = bfAccountConfigDto.PfxFileName,
                             PrivatePw = bfAccountConfigDto.PrivatePw,
                             CerFileName = bfAccountConfigDto.CerFileName,

@@ -14,7 +14,6 @@ using QuaviNia.XTime.Helper;
 using QuaviNia.XTime.Common.Helper;
 using QuaviNia.XTime.Enum;
 using QuaviNia.BaoFu.Payment.Dtos;
-using QuaviNia.BaoFu.Payment.Enum;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
@@ -121,6 +120,7 @@ public class StoreBfMerchantRegisterAdminService : ApplicationService, IStoreBfM
     /// <param name="bfMerchantRegisterId"></param>
     /// <returns></returns>
     [UnitOfWork]
+    [Microsoft.AspNetCore.Mvc.HttpPost("api/store/admin/merchant-register/call-back/{bfMerchantRegisterId}")]
     public async Task ApplyNotifyAsync(string bfMerchantRegisterId)
     {
         try

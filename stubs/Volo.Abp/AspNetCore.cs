@@ -148,11 +148,18 @@ namespace Volo.Abp.AspNetCore.Mvc
             if (id != null && IsSimple(id.ParameterType)) template += "/{" + id.ParameterName + "}";
             if (actionName.Length > 0) template += "/" + Kebab(actionName);
 
-            action.Selectors.Clear();
-            var selector = new SelectorModel { AttributeRouteModel = new AttributeRouteModel { Template = template } };
-            selector.ActionConstraints.Add(new Microsoft.AspNetCore.Mvc.ActionConstraints.HttpMethodActionConstraint(new[] { verb }));
-            selector.EndpointMetadata.Add(new Microsoft.AspNetCore.Routing.HttpMethodMetadata(new[] { verb }));
-            action.Selectors.Add(selector);
+            // ABP keeps a route given explicitly ([Route], [HttpPost("...")]); its {names} bind from the path.
+            var explicitRoute = action.Selectors.FirstOrDefault(s => s.AttributeRouteModel?.Template != null)?.AttributeRouteModel.Template;
+            if (explicitRoute != null)
+                id = action.Parameters.FirstOrDefault(p => explicitRoute.Contains("{" + p.ParameterName + "}", StringComparison.OrdinalIgnoreCase));
+            else
+            {
+                action.Selectors.Clear();
+                var selector = new SelectorModel { AttributeRouteModel = new AttributeRouteModel { Template = template } };
+                selector.ActionConstraints.Add(new Microsoft.AspNetCore.Mvc.ActionConstraints.HttpMethodActionConstraint(new[] { verb }));
+                selector.EndpointMetadata.Add(new Microsoft.AspNetCore.Routing.HttpMethodMetadata(new[] { verb }));
+                action.Selectors.Add(selector);
+            }
             // ABP names each action by its route so overloads stay apart.
             action.ActionName = methodName + "_" + action.Parameters.Count;
 

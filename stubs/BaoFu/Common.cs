@@ -1,0 +1,15 @@
+// Stand-in for the BaoFu payment SDK's common answer type (QuaviNia.BaoFu.Common, not served):
+// every SDK call answers Success, an error code and message, and the provider's result.
+namespace QuaviNia.BaoFu.Common;
+
+/// <summary>An SDK call's answer: Success, ErrorCode/ErrorMsg on failure, the provider's Result.</summary>
+public class ResponseData<T>
+{
+    public bool Success { get; set; }
+
+    public string ErrorCode { get; set; }
+
+    public string ErrorMsg { get; set; }
+
+    public T Result { get; set; }
+}
