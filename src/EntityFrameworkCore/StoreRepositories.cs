@@ -50,3 +50,13 @@ public class StoreBankCardsRepository(XTimeDbContext dbContext, IServiceProvider
 /// <summary>The attributes.</summary>
 public class AttributesRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
     : EfCoreRepository<XTimeDbContext, Attributes, Guid>(dbContext, serviceProvider), IAttributesRepository;
+
+public class BfAccountConfigRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, BfAccountConfig, Guid>(dbContext, serviceProvider), IBfAccountConfigRepository;
+
+public class BfMerchantRegisterRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, BfMerchantRegister, Guid>(dbContext, serviceProvider), IBfMerchantRegisterRepository;
+
+public class BfMerchantReportRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, BfMerchantReport, Guid>(dbContext, serviceProvider), IBfMerchantReportRepository;
+
+public class StoreBfAccountRegisterRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, BfAccountRegister, Guid>(dbContext, serviceProvider), IStoreBfAccountRegisterRepository;
+
+public class StorePaymentChannelsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, PaymentChannels, Guid>(dbContext, serviceProvider), IStorePaymentChannelsRepository;
