@@ -128,5 +128,11 @@ public class StoreStoreApplicationAutoMapperProfile : Profile
         CreateMap<Navigations,NavigationsCreateResponseDto>(MemberList.Source);
 		
         CreateMap<Navigations,NavigationsUpdateResponseDto>(MemberList.Source);
+        // The signed-in customer (Store.App.Dtos) with the stores' JSON text read as above.
+        CreateMap<string, Store.App.Dtos.StoreBusinessHoursDto>().ConvertUsing(s => QuaviNia.XTime.Helper.JsonHelper.Deserialize<Store.App.Dtos.StoreBusinessHoursDto>(s) ?? new Store.App.Dtos.StoreBusinessHoursDto());
+        CreateMap<string, List<Store.App.Dtos.StorePhoneConfigDto>>().ConvertUsing(s => QuaviNia.XTime.Helper.JsonHelper.Deserialize<List<Store.App.Dtos.StorePhoneConfigDto>>(s) ?? new List<Store.App.Dtos.StorePhoneConfigDto>());
+        CreateMap<string, List<Store.App.Dtos.StoreEmailConfigDto>>().ConvertUsing(s => QuaviNia.XTime.Helper.JsonHelper.Deserialize<List<Store.App.Dtos.StoreEmailConfigDto>>(s) ?? new List<Store.App.Dtos.StoreEmailConfigDto>());
+        CreateMap<CurrentUserDto, Store.App.Dtos.StoreCustomerUserDto>(MemberList.Source);
+        CreateMap<Stores, Store.App.Dtos.StoreCustomersStoreDto>(MemberList.Source);
     }
 }

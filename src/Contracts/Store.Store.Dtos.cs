@@ -457,3 +457,11 @@ public class StoreEmailConfigDto
     public string Name { get; set; }
     public string Email { get; set; }
 }
+
+/// <summary>
+/// A store invite code made for the caller's store.
+/// </summary>
+public class StoreInviteCodeCreateResponseDto
+{
+    public string Code { get; set; }
+}

@@ -62,3 +62,17 @@ public class StaffInfosCreateResponseDto : StaffInfosDto
 public class StaffInfosUpdateResponseDto : StaffInfosDto
 {
 }
+
+/// <summary>A store manager's sign-up: phone, password, the SMS code sent to the phone and an optional inviter's code.</summary>
+public class RegisterStoreManagerRequestDto
+{
+    public string Phone { get; set; }
+    public string Password { get; set; }
+    public string Code { get; set; }
+    public string Inviter { get; set; }
+}
+
+/// <summary>The answer of a store manager's sign-up.</summary>
+public class RegisterStoreManagerResponseDto
+{
+}

@@ -1,33 +1,23 @@
 using System;
 using System.Threading.Tasks;
 using QuaviNia.XTime.Store.Exceptions;
-using QuaviNia.XTime.Store.Store.CacheItems;
-using QuaviNia.XTime.Store.Store.CacheItems.StoreCustomers;
 using QuaviNia.XTime.Store.Store.Store.Dtos;
 using QuaviNia.XTime.Store.Store.Manager;
-using QuaviNia.XTime.Wechat.Models;
 using Microsoft.Extensions.Primitives;
 using Volo.Abp.Application.Dtos;
 using Volo.Abp.Application.Services;
 using Volo.Abp.Caching;
 using Volo.Abp.ObjectMapping;
-using Volo.Abp.Security.Encryption;
 using Volo.Abp.Timing;
 using SKIT.FlurlHttpClient.Wechat.Api.Models;
 using Volo.Abp.Guids;
 using QuaviNia.XTime.Store.User;
 using QuaviNia.XTime.Site.Common;
 using QuaviNia.XTime.Site.Common.Dtos;
-using QuaviNia.XTime.Entitys;
 using Volo.Abp.Identity;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.DependencyInjection;
-using QuaviNia.XTime.CMS.Application.Contracts.CMSUsers;
-using QuaviNia.XTime.Store.Entitys.Stores;
-using QuaviNia.XTime.CMS.Application.Contracts.Account.Dtos;
 using Microsoft.AspNetCore.Http;
-using QuaviNia.XTime.Store.Domain;
-using QuaviNia.XTime.Store.Entitys.Account;
 using QuaviNia.XTime.Site.User;
 using Volo.Abp.Domain.Repositories;
 using System.Collections.Generic;
@@ -126,7 +116,7 @@ namespace QuaviNia.XTime.Store.Store
             });
 
             //插入神秘码
-            var code = await _mysteryCodesPublicAppService.InsertNormalAsync(new Site.Common.Public.Dtos.MysteryCodesCreateDto
+            var code = await _mysteryCodesPublicAppService.InsertNormalAsync(new QuaviNia.XTime.Site.Common.Public.Dtos.MysteryCodesCreateDto
             {
                 Config = Config
             });

@@ -17,7 +17,6 @@ using QuaviNia.XTime.Site.Exceptions;
 using QuaviNia.XTime.Store.User.App.Dtos;
 using QuaviNia.XTime.Store.Store;
 using QuaviNia.XTime.Store.Store.Manager;
-using QuaviNia.XTime.Store.Store.Enum;
 using Volo.Abp.Uow;
 using Volo.Abp.Domain.Repositories;
 
@@ -165,7 +164,7 @@ namespace QuaviNia.XTime.Store.User
 
             if (!string.IsNullOrEmpty(input.Inviter))
             {
-                QuaviNia.XTime.Site.User.UserRelationships ships = await _userRelationshipsManager.CreateAsync(user.Id, input.Inviter, Site.Enum.User.UserRelationshipStatus.Confirmed).ConfigureAwait(false);
+                QuaviNia.XTime.Site.User.UserRelationships ships = await _userRelationshipsManager.CreateAsync(user.Id, input.Inviter, QuaviNia.XTime.Site.Enum.User.UserRelationshipStatus.Confirmed).ConfigureAwait(false);
             }
             Customers storeCustomer = await _storeCustomersManager.CreateAsync(user.Id, store.Id,user.Name,Guid.NewGuid().ToString()).ConfigureAwait(false);
             await _storeCustomersRepository.InsertAsync(storeCustomer,false).ConfigureAwait(false);

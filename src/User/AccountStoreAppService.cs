@@ -127,7 +127,7 @@ namespace QuaviNia.XTime.Store.User
 
             if (!string.IsNullOrEmpty(input.Inviter))
             {
-                QuaviNia.XTime.Site.User.UserRelationships ships = await _userRelationshipsManager.CreateAsync(user.Id, input.Inviter, Site.Enum.User.UserRelationshipStatus.Confirmed).ConfigureAwait(false);
+                QuaviNia.XTime.Site.User.UserRelationships ships = await _userRelationshipsManager.CreateAsync(user.Id, input.Inviter, QuaviNia.XTime.Site.Enum.User.UserRelationshipStatus.Confirmed).ConfigureAwait(false);
             }
         }
 

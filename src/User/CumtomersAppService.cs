@@ -55,10 +55,10 @@ namespace QuaviNia.XTime.Store.User
                     stores => stores.Id,
                     (storeCustomers, stores) => stores);
 
-                List<Store.Stores> stores = query.ToList();
+                List<Stores> stores = query.ToList();
 
                 List<StoreCustomersStoreDto> dtoList =
-                    ObjectMapper.Map<List<Store.Stores>, List<StoreCustomersStoreDto>>(stores);
+                    ObjectMapper.Map<List<Stores>, List<StoreCustomersStoreDto>>(stores);
 
                 //  增加 靓号卡劵
                 MysteryCodesDto mysteryCode = await _mysteryCodesAppService.GetCurrentUserCodeAsync().ConfigureAwait(false);
@@ -66,6 +66,7 @@ namespace QuaviNia.XTime.Store.User
                 {
                     response.UserCode = mysteryCode.Code;
                 }
+                response.Stores = dtoList;
 
                 return response;
             }

@@ -77,8 +77,9 @@ public interface IMysteryCodesAppService : IApplicationService
 }
 
 /// <summary>
-/// Makes unique codes and stores them.
+/// Makes unique codes and stores them; serves the admin and public sides too.
 /// </summary>
+[Volo.Abp.DependencyInjection.ExposeServices(typeof(IMysteryCodesAdminAppService), typeof(IMysteryCodesPublicAppService), IncludeDefaults = true, IncludeSelf = true)]
 public class MysteryCodesAppService(IMysteryCodesRepository repository)
     : ApplicationService, IMysteryCodesAdminAppService, IMysteryCodesPublicAppService, IMysteryCodesAppService
 {

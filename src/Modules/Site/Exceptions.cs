@@ -29,5 +29,5 @@ public class UserAlreadyRegisterErrorException(string name)
 /// <summary>
 /// The verification code is wrong or expired; answered as 400.
 /// </summary>
-public class VerificationCodeErrorException(string name)
+public class VerificationCodeErrorException(string name = null)
     : BusinessException("XTime:VerificationCodeError", $"Wrong verification code: {name}");
