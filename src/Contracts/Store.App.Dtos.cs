@@ -102,3 +102,34 @@ public class StoreEmailConfigDto
     public string Name { get; set; }
     public string Email { get; set; }
 }
+
+/// <summary>
+/// A store's category counters to move: the content leaves the old categories and joins the new ones.
+/// </summary>
+public class CategoryUpdateDto
+{
+    public Guid? TenantId { get; set; }
+    public Guid StoreId { get; set; }
+    public List<Guid> OldCategoryIds { get; set; } = new();
+    public List<Guid> NewCategoryIds { get; set; } = new();
+}
+
+/// <summary>
+/// A store's category counters to raise for new content.
+/// </summary>
+public class CategoryCreateDto
+{
+    public Guid? TenantId { get; set; }
+    public Guid StoreId { get; set; }
+    public List<Guid> NewCategoryIds { get; set; } = new();
+}
+
+/// <summary>
+/// A store's category counters to lower for removed content.
+/// </summary>
+public class CategoryDeleteDto
+{
+    public Guid? TenantId { get; set; }
+    public Guid StoreId { get; set; }
+    public List<Guid> OldCategoryIds { get; set; } = new();
+}

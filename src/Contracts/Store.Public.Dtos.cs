@@ -120,3 +120,17 @@ public class StoreEmailConfigDto
     public string Name { get; set; }
     public string Email { get; set; }
 }
+
+/// <summary>
+/// Which store's categories to list, in one channel, and the page.
+/// </summary>
+public class CategoriesPageRequestDto
+{
+    public Guid StoreId { get; set; }
+    public Guid ChannelId { get; set; }
+    /// <summary>Page number, from 1.</summary>
+    public int PageIndex { get; set; } = 1;
+    public int PageSize { get; set; } = 10;
+    /// <summary>Rows before the page: (PageIndex - 1) * PageSize.</summary>
+    public int GetSkipCount() => (Math.Max(PageIndex, 1) - 1) * PageSize;
+}

@@ -47,7 +47,7 @@ namespace QuaviNia.XTime.Store.Store
                 }
                 //正常情况下，input.NewCategoryIds 数量和storeCategories数量一致，当不一致的时候,以去重形式给商家类别表创建商家类别
                 var existIds = storeCategories.Select(x => x.CategoryId).ToList();
-                var notExist = input.NewCategoryIds.Where(x => !existIds.Contains(x)).ToList();
+                var notExist = input.NewCategoryIds.Where(x => !existIds.Contains(x)).Distinct().ToList();
                 if (notExist.Any())
                 {
                     var notExistList = new List<Categories>();
@@ -74,7 +74,7 @@ namespace QuaviNia.XTime.Store.Store
                 }
                 //正常情况下，input.NewCategoryIds 数量和storeCategories数量一致，当不一致的时候,以去重形式给商家类别表创建商家类别
                 var existIds = storeCategories.Select(x => x.CategoryId).ToList();
-                var notExist = input.NewCategoryIds.Where(x => !existIds.Contains(x)).ToList();
+                var notExist = input.NewCategoryIds.Where(x => !existIds.Contains(x)).Distinct().ToList();
                 if (notExist.Any())
                 {
                     var notExistList = new List<Categories>();

@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Authorization;
 using QuaviNia.XTime.Site.Exceptions;
-using QuaviNia.XTime.Store.Distribution.Distribution;
 using Microsoft.EntityFrameworkCore;
 using System;
 using System.Collections.Generic;
@@ -12,7 +11,6 @@ using Volo.Abp.Domain.Repositories;
 using Volo.Abp.ObjectMapping;
 using Microsoft.AspNetCore.Identity;
 using QuaviNia.XTime.Store.Store.Public.Dtos;
-using QuaviNia.XTime.Store.Service;
 
 namespace QuaviNia.XTime.Store.Store
 {

@@ -1,10 +1,6 @@
 using Microsoft.AspNetCore.Authorization;
-using QuaviNia.XTime.CMS.Category;
-using QuaviNia.XTime.CMS.Entity;  
 using QuaviNia.XTime.Store.Store.Dtos;   
-using QuaviNia.XTime.CMS.Entity.Dtos;
 using Volo.Abp.Content;
-using QuaviNia.XTime.Common.Extensions;
 using QuaviNia.XTime.Store.Store;
 
 namespace QuaviNia.XTime.Store.Store

@@ -1,4 +1,8 @@
+using QuaviNia.XTime.Site.Exceptions;
+using QuaviNia.XTime.Site.Site.Admin.Dtos;
+using Volo.Abp.Application.Services;
 using Volo.Abp.Domain.Entities;
+using Volo.Abp.Domain.Repositories;
 
 namespace QuaviNia.XTime.Site.Site;
 
@@ -19,4 +23,42 @@ public class Categories : AggregateRoot<Guid>
         Title = title;
         Sort = sort;
     }
+}
+
+/// <summary>
+/// Admin side of the site categories: read, create, change and delete one.
+/// </summary>
+public class CategoriesAdminAppService(IRepository<Categories, Guid> repository) : ApplicationService
+{
+    public virtual async Task<CategoriesDto> GetAsync(Guid id)
+    {
+        var category = await FindAsync(id).ConfigureAwait(false);
+        return new CategoriesDto { Id = category.Id, ChannelId = category.ChannelId, Title = category.Title, Sort = category.Sort };
+    }
+
+    public virtual async Task<CategoriesCreateResponseDto> InsertAsync(CategoriesCreateDto input)
+    {
+        var category = new Categories(GuidGenerator.Create(), input.ChannelId, input.Title, input.Sort);
+        await repository.InsertAsync(category, autoSave: true).ConfigureAwait(false);
+        return new CategoriesCreateResponseDto { Id = category.Id };
+    }
+
+    public virtual async Task<CategoriesUpdateResponseDto> UpdateAsync(Guid id, CategoriesUpdateDto input)
+    {
+        var category = await FindAsync(id).ConfigureAwait(false);
+        category.ChannelId = input.ChannelId;
+        category.Title = input.Title;
+        category.Sort = input.Sort;
+        await repository.UpdateAsync(category, autoSave: true).ConfigureAwait(false);
+        return new CategoriesUpdateResponseDto { Id = category.Id, ChannelId = category.ChannelId, Title = category.Title, Sort = category.Sort };
+    }
+
+    public virtual async Task DeleteAsync(Guid id)
+    {
+        var category = await FindAsync(id).ConfigureAwait(false);
+        await repository.DeleteAsync(category, autoSave: true).ConfigureAwait(false);
+    }
+
+    private async Task<Categories> FindAsync(Guid id)
+        => await repository.FindAsync(id).ConfigureAwait(false) ?? throw new DataNotExistsErrorException("Categories");
 }
