@@ -99,5 +99,6 @@ public class StorePublicApplicationAutoMapperProfile : Profile
         CreateMap<Personages, PersonagesPageResponseDto>(MemberList.Source); 
         //个性专栏
         CreateMap<Personages, PersonageSpecialColumnsPageResponseDto>(MemberList.Source); 
+        CreateMap<QuaviNia.XTime.Store.Common.ChannelTags, QuaviNia.XTime.Store.Common.Public.Dtos.ChannelTagsPageDto>(MemberList.Source);
     }
 }

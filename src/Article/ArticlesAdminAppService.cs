@@ -2,6 +2,7 @@ using Microsoft.Extensions.Logging;
 using Volo.Abp.Application.Services;
 using Microsoft.AspNetCore.Authorization;
 using QuaviNia.XTime.CMS.Admin.Article;
+using QuaviNia.XTime.CMS.Article;
 using QuaviNia.XTime.Store.Store;
 using QuaviNia.XTime.CMS.Article.Admin.Dtos;
 using Volo.Abp.Uow;

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Volo.Abp.Application.Dtos;
 using Volo.Abp.Caching;
 using Volo.Abp.Uow;
+using QuaviNia.XTime.CMS.Article;
 
 namespace QuaviNia.XTime.Store.Article
 {
@@ -63,6 +64,9 @@ namespace QuaviNia.XTime.Store.Article
                 var storeArticle = await _storeArticlesRepository.FirstOrDefaultAsync(x => x.ArticleId == articleDto.Id);
                 if (storeArticle != null)
                 {
+                    dto.IsTop = storeArticle.IsTop;
+                    dto.IsHot = storeArticle.IsHot;
+                    dto.Sort = storeArticle.Sort;
                     var store = await _storesRepository.FirstOrDefaultAsync(x => x.Id == storeArticle.StoreId);
                     if (store != null)
                     {
@@ -104,7 +108,9 @@ namespace QuaviNia.XTime.Store.Article
                 article => article.Id,
                 (storeArticle, article) => new { storeArticle, article })
                 .Where(x => x.storeArticle.StoreId == input.StoreId && x.article.ChannelId == input.ChannelId)
-                .OrderByDescending(x => x.article.Sort)
+                .WhereIf(input.IsTop != null, x => x.storeArticle.IsTop == input.IsTop)
+                .WhereIf(input.IsHot != null, x => x.storeArticle.IsHot == input.IsHot)
+                .OrderByDescending(x => x.storeArticle.Sort)
                 .Select(x => x.article);
 
             // A null or empty CategoryId means no category filter.
@@ -121,8 +127,6 @@ namespace QuaviNia.XTime.Store.Article
             // Each filter applies only when its input is given. The keyword is a substring match
             // on Title.
             articles = articles
-                .WhereIf(input.IsTop != null, x => x.IsTop == input.IsTop)
-                .WhereIf(input.IsHot != null, x => x.IsHot == input.IsHot)
                 .WhereIf(!string.IsNullOrEmpty(input.Keyword), x => x.Title.Contains(input.Keyword));
 
             // The total is counted after all filters but before paging, so it covers the whole
@@ -135,6 +139,9 @@ namespace QuaviNia.XTime.Store.Article
             {
                 // Tags are loaded in a single query for the articles on this page only.
                 var articleIds = resultList.Select(x => x.Id).ToList();
+                // The store's own top, hot and sort values are kept on its link rows.
+                var storeArticles = articles1.Where(x => x.StoreId == input.StoreId && articleIds.Contains(x.ArticleId)).ToList();
+                list.ForEach(x => { var storeArticle = storeArticles.First(s => s.ArticleId == x.Id); x.IsTop = storeArticle.IsTop; x.IsHot = storeArticle.IsHot; x.Sort = storeArticle.Sort; });
                 var _articleTags2 = await _articlesTagsRepository.GetQueryableAsync();
                 var _articleTags1 = _articleTags2.Where(articleTag => articleIds.Contains(articleTag.ArticleId));
                 var tags = _articleTags1.Select(articleTag => new { Id = articleTag.ArticleId, Tag = new { Id = articleTag.TagId, Name = articleTag.TagName } }).ToList();

@@ -9,9 +9,7 @@ using Volo.Abp.Uow;
 using QuaviNia.XTime.CMS.Admin.Article;
 using QuaviNia.XTime.CMS.Article;
 using QuaviNia.XTime.CMS.Article.Admin.Dtos;
-using QuaviNia.XTime.CMS.Article.Dtos.AdminDtos;
 using QuaviNia.XTime.CMS.Enum.Article;
-using QuaviNia.XTime.CMS.Front.Article;
 using QuaviNia.XTime.Store.Common;
 using QuaviNia.XTime.Store.Common.Admin.Dtos;
 using QuaviNia.XTime.Store.Store;
@@ -27,7 +25,7 @@ namespace QuaviNia.XTime.Store.Article;
 public class ArticlesStoreAppService : StoreAppService, IArticlesStoreAppService
 {
     private readonly IStoreArticlesRepository _storeArticlesRepository;
-    private readonly IArticlesAdminAppService _articlesAdminAppService;
+    private readonly CMS.Admin.Article.IArticlesAdminAppService _articlesAdminAppService;
     private readonly IStoreUsersRepository _storeUsersRepository;
     private readonly CMS.Article.IArticlesRepository _articlesRepository;
     private readonly IArticleCategoriesRepository _articlesCategoriesRepository;
@@ -37,7 +35,7 @@ public class ArticlesStoreAppService : StoreAppService, IArticlesStoreAppService
     private readonly IArticleTagsRepository _articleTagsRepository;
 
     public ArticlesStoreAppService(IStoreArticlesRepository storeArticlesRepository,
-        IArticlesAdminAppService articlesAdminAppService, IStoreUsersRepository storeUsersRepository,
+        CMS.Admin.Article.IArticlesAdminAppService articlesAdminAppService, IStoreUsersRepository storeUsersRepository,
         CMS.Article.IArticlesRepository articlesRepository,
         IArticleCategoriesRepository articleCategoriesRepository, ICategoriesRepository categoriesRepository,
         ICategoriesAppService categoriesAppService, IChannelTagsAdminAppService channelTagsAdminAppService,
@@ -86,6 +84,9 @@ public class ArticlesStoreAppService : StoreAppService, IArticlesStoreAppService
         // The article is loaded only after ownership has been confirmed through the store link
         // row.
         var responseArticle = await _articlesAdminAppService.GetAsync(id);
+        responseArticle.IsTop = storeArticle.IsTop;
+        responseArticle.IsHot = storeArticle.IsHot;
+        responseArticle.Sort = storeArticle.Sort;
         return responseArticle;
     }
 
@@ -118,6 +119,7 @@ public class ArticlesStoreAppService : StoreAppService, IArticlesStoreAppService
         // The category links are read before the article is deleted, so their ids are still known
         // when the category service is told about them afterwards.
         var artcileCategories = await _articlesCategoriesRepository.GetListAsync(x => x.ArticleId == id);
+        var oldArticle = await _articlesAdminAppService.GetAsync(id);
         await _articlesAdminAppService.DeleteAsync(id);
         // The store link row is removed together with the article. This ensures no link row is
         // left pointing at a deleted article id.
@@ -131,6 +133,13 @@ public class ArticlesStoreAppService : StoreAppService, IArticlesStoreAppService
             TenantId = CurrentTenant.Id,
             StoreId = storeUser.StoreId,
             OldCategoryIds = categoryIds
+        });
+        await _channelTagsAdminAppService.DeleteAsync(new ChannelTagsDeleteDto()
+        {
+            TenantId = CurrentTenant.Id,
+            StoreId = storeUser.StoreId,
+            ChannelId = oldArticle.ChannelId,
+            Tags = oldArticle.TagList.Select(x => new ChannelTagsDeleteDtoTag() { Id = x.Id, Name = x.Name }).ToList()
         });
     }
 
@@ -177,6 +186,7 @@ public class ArticlesStoreAppService : StoreAppService, IArticlesStoreAppService
         // new one.
         var artcileCategories = await _articlesCategoriesRepository.GetListAsync(x => x.ArticleId == id);
         var categoryIds = artcileCategories.Select(x => x.CategoryId).ToList();
+        var oldArticle = await _articlesAdminAppService.GetAsync(id);
         #endregion
 
         #region 写入数据库
@@ -190,7 +200,21 @@ public class ArticlesStoreAppService : StoreAppService, IArticlesStoreAppService
         {
             TenantId = CurrentTenant.Id,
             StoreId = storeUser.StoreId,//文章storeId,
-            OldCategoryIds = categoryIds//原数据中含有的categoryId
+            OldCategoryIds = categoryIds,//原数据中含有的categoryId
+            NewCategoryIds = input.CategoryList
+        });
+        await _channelTagsAdminAppService.UpdateAsync(new ChannelTagsDeleteDto()
+        {
+            TenantId = CurrentTenant.Id,
+            StoreId = storeUser.StoreId,
+            ChannelId = oldArticle.ChannelId,
+            Tags = oldArticle.TagList.Select(x => new ChannelTagsDeleteDtoTag() { Id = x.Id, Name = x.Name }).ToList()
+        }, new ChannelTagsCreateDto()
+        {
+            TenantId = CurrentTenant.Id,
+            StoreId = storeUser.StoreId,
+            ChannelId = response.ChannelId,
+            Tags = response.TagList.Select(x => new ChannelTagsCreateDtoTag() { Id = x.Id, Name = x.Name }).ToList()
         });
         #endregion
     }
@@ -326,13 +350,13 @@ public class ArticlesStoreAppService : StoreAppService, IArticlesStoreAppService
         #endregion
 
         #region 将当前文章分类的信息写入分站/商城-文章分类-文章关系表
-        // The category list of the new article is passed as OldCategoryIds so the store's
+        // The category list of the new article is passed as NewCategoryIds so the store's
         // category-article records take in this article's categories.
         await _categoriesAppService.UpdateAsync(new CategoryUpdateDto()
         {
             TenantId = CurrentTenant.Id,
             StoreId = storeUser.StoreId,//文章StoreId
-            OldCategoryIds = input.CategoryList//原数据中含有的categoryId
+            NewCategoryIds = input.CategoryList
         });
         #endregion
 
@@ -382,28 +406,28 @@ public class ArticlesStoreAppService : StoreAppService, IArticlesStoreAppService
         var totalQuery = from storeArticle in storeArticleQueryable
             join article in articleQueryable on storeArticle.ArticleId equals article.Id
             where storeArticle.StoreId == storeUser.StoreId && article.ChannelId == input.ChannelId
-            select article;
+            select new { storeArticle, article };
 
         // Each optional filter is added only when its value is present. An absent filter leaves
         // that condition out.
         if (input.IsTop is not null)
         {
-            totalQuery = totalQuery.WhereIf(input.IsTop.HasValue,x=>x.IsTop==input.IsTop);
+            totalQuery = totalQuery.WhereIf(input.IsTop.HasValue,x=>x.storeArticle.IsTop==input.IsTop);
         }
         if (input.IsHot is not null)
         {
-            totalQuery = totalQuery.WhereIf(input.IsHot.HasValue, x=>x.IsHot==input.IsHot);
+            totalQuery = totalQuery.WhereIf(input.IsHot.HasValue, x=>x.storeArticle.IsHot==input.IsHot);
 
         }
         if (input.Status is not null)
         {
-            totalQuery = totalQuery.WhereIf(input.Status.HasValue, x=>x.Status == input.Status);
+            totalQuery = totalQuery.WhereIf(input.Status.HasValue, x=>x.article.Status == input.Status);
         }
 
         // The keyword is matched as a substring of the title.
         if (!string.IsNullOrEmpty(input.Keyword))
         {
-            totalQuery = totalQuery.WhereIf(!input.Keyword.IsNullOrEmpty(), x=>x.Title.Contains(input.Keyword));
+            totalQuery = totalQuery.WhereIf(!input.Keyword.IsNullOrEmpty(), x=>x.article.Title.Contains(input.Keyword));
         }
         
         
@@ -416,20 +440,20 @@ public class ArticlesStoreAppService : StoreAppService, IArticlesStoreAppService
         // requested page.
         var dtos = articles.Select(x => new ArticlesPageDto()
         {
-            Id = x.Id,
-            Title = x.Title,
-            Thumb = x.Thumb,
-            Code = x.Code,
-            CreationTime = x.CreationTime,
-            CreatorId = x.CreatorId,
-            IsHot = x.IsHot,
-            IsTop = x.IsTop,
-            LastModificationTime = x.LastModificationTime,
-            PublishDate = x.PublishDate,
-            Sort = x.Sort,
-            Status = x.Status,
-            Synopsis = x.Synopsis,
-            LastModifierId = x.LastModifierId
+            Id = x.article.Id,
+            Title = x.article.Title,
+            Thumb = x.article.Thumb,
+            Code = x.article.Code,
+            CreationTime = x.article.CreationTime,
+            CreatorId = x.article.CreatorId,
+            IsHot = x.storeArticle.IsHot,
+            IsTop = x.storeArticle.IsTop,
+            LastModificationTime = x.article.LastModificationTime,
+            PublishDate = x.article.PublishDate,
+            Sort = x.storeArticle.Sort,
+            Status = x.article.Status,
+            Synopsis = x.article.Synopsis,
+            LastModifierId = x.article.LastModifierId
         }).ToList();
 
         var response = new PagedResultDto<ArticlesPageDto>(count, dtos);

@@ -55,9 +55,8 @@ namespace QuaviNia.XTime.Store.Common
                     }
                     else
                     {
-                        // New rows start with a count of zero even though this article carries the
-                        // tag; only later inserts increment it.
-                        exist = new ChannelTags(input.TenantId, input.ChannelId, input.StoreId, item.Id, item.Name, 0, 0, false);
+                        // New rows start with a count of one: this article carries the tag.
+                        exist = new ChannelTags(input.TenantId, input.ChannelId, input.StoreId, item.Id, item.Name, 1, 0, false);
 
                         notExistList.Add(exist);
                     }

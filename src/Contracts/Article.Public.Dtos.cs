@@ -52,3 +52,22 @@ public class ArticlesPageDto : AuditedEntityDto<Guid>
     /// <summary>Tags of the article.</summary>
     public List<QuaviNia.XTime.CMS.Article.Public.Dtos.ArticlesPageDtoTag> Tags { get; set; }
 }
+
+/// <summary>
+/// Filters of the public page of a store's articles in a channel, and the page.
+/// </summary>
+public class ArticlesPageRequestDto
+{
+    public Guid StoreId { get; set; }
+    public Guid ChannelId { get; set; }
+    public Guid? CategoryId { get; set; }
+    public bool? IsTop { get; set; }
+    public bool? IsHot { get; set; }
+    /// <summary>Part of the title.</summary>
+    public string Keyword { get; set; }
+    /// <summary>Page number, from 1.</summary>
+    public int PageIndex { get; set; } = 1;
+    public int PageSize { get; set; } = 10;
+    /// <summary>Rows before the page: (PageIndex - 1) * PageSize.</summary>
+    public int GetSkipCount() => (Math.Max(PageIndex, 1) - 1) * PageSize;
+}

@@ -34,3 +34,7 @@ public class AdvertSpacesRepository(XTimeDbContext dbContext, IServiceProvider s
 /// <summary>Store-article link rows.</summary>
 public class StoreArticlesRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
     : EfCoreRepository<XTimeDbContext, QuaviNia.XTime.Store.Article.Articles>(dbContext, serviceProvider), IStoreArticlesRepository;
+
+/// <summary>The channel tags.</summary>
+public class ChannelTagsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, QuaviNia.XTime.Store.Common.ChannelTags>(dbContext, serviceProvider), QuaviNia.XTime.Store.Common.IChannelTagsRepository;

@@ -235,6 +235,14 @@ namespace Volo.Abp.Uow
         public Task RollbackAsync(CancellationToken cancellationToken = default) => Task.CompletedTask;
         public void Dispose() { }
     }
+
+    /// <summary>ABP's unit-of-work manager class; here every unit begun is the call's unit of work.</summary>
+    public class UnitOfWorkManager(UnitOfWork unitOfWork) : IUnitOfWorkManager
+    {
+        public IUnitOfWork Current => unitOfWork;
+        public IUnitOfWork Begin(AbpUnitOfWorkOptions options, bool requiresNew = false) => unitOfWork;
+        public IUnitOfWork Begin(bool requiresNew = false, bool isTransactional = false, System.Data.IsolationLevel? isolationLevel = null, int? timeout = null) => unitOfWork;
+    }
 }
 
 namespace Volo.Abp.ObjectMapping
@@ -372,6 +380,7 @@ namespace Volo.Abp.Application
             context.Services.AddTransient(typeof(IDistributedCache<>), typeof(DistributedCache<>));
             context.Services.AddScoped<IUnitOfWorkManager>(sp => sp.GetRequiredService<UnitOfWork>());
             context.Services.AddScoped<IUnitOfWork>(sp => sp.GetRequiredService<UnitOfWork>());
+            context.Services.AddScoped<UnitOfWorkManager>();
         }
     }
 }
