@@ -171,3 +171,4 @@ public class StoreTopDetailsUpdateDto
     /// <summary>JSON text of the details.</summary>
     public string Details { get; set; }
 }
+

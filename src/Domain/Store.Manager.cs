@@ -311,3 +311,17 @@ public class StoreCustomersManager(IStoreCustomersRepository repository) : Domai
         return await repository.UpdateAsync(customer, autoSave: true).ConfigureAwait(false);
     }
 }
+
+/// <summary>
+/// Builds a store's category links.
+/// </summary>
+public class CategoriesManager : DomainService
+{
+    /// <summary>
+    /// A new link of the store to the category, counting <paramref name="quantity"/> contents; the
+    /// caller inserts it.
+    /// </summary>
+    public virtual Task<Categories> CreateAsync(Guid? tenantId, Guid storeId, Guid categoryId, int quantity)
+        => Task.FromResult(new Categories(tenantId, storeId, categoryId, quantity));
+}
+

@@ -60,3 +60,6 @@ public class BfMerchantReportRepository(XTimeDbContext dbContext, IServiceProvid
 public class StoreBfAccountRegisterRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, BfAccountRegister, Guid>(dbContext, serviceProvider), IStoreBfAccountRegisterRepository;
 
 public class StorePaymentChannelsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider) : EfCoreRepository<XTimeDbContext, PaymentChannels, Guid>(dbContext, serviceProvider), IStorePaymentChannelsRepository;
+/// <summary>The channel tags.</summary>
+public class ChannelTagsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, QuaviNia.XTime.Store.Common.ChannelTags>(dbContext, serviceProvider), QuaviNia.XTime.Store.Common.IChannelTagsRepository;
