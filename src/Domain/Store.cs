@@ -11,7 +11,7 @@ namespace QuaviNia.XTime.Store.Store;
 /// <summary>
 /// A store. Phone, Email and BusinessHours hold JSON text written by the store services.
 /// </summary>
-public class Stores : AggregateRoot<Guid>
+public class Stores : AggregateRoot<Guid>, IMultiTenant
 {
     public virtual Guid ChannelId { get; internal set; }
     public virtual Guid SiteId { get; internal set; }
@@ -79,6 +79,10 @@ public class Stores : AggregateRoot<Guid>
     public virtual void SetImage(string image) => Image = image;
 
     public virtual void SetThumb(string thumb) => Thumb = thumb;
+
+    public virtual Guid? TenantId { get; set; }
+    /// <summary>0 marks a live row.</summary>
+    public virtual int State { get; set; }
 }
 
 /// <summary>
@@ -114,7 +118,7 @@ public class StoreInfos : AggregateRoot<Guid>, IMultiTenant, ISoftDelete
 /// <summary>
 /// A user's link to a store (staff or owner), with its review status.
 /// </summary>
-public class Users : AggregateRoot<Guid>
+public class Users : AggregateRoot<Guid>, IMultiTenant
 {
     public virtual Guid UserId { get; protected set; }
     public virtual Guid StoreId { get; protected set; }
@@ -138,6 +142,14 @@ public class Users : AggregateRoot<Guid>
         Status = status;
         CreateDate = createDate;
     }
+
+    public virtual Guid? TenantId { get; set; }
+    /// <summary>The personage this user is shown as, if any.</summary>
+    public virtual Guid? PersonageId { get; set; }
+    /// <summary>0 marks a live row.</summary>
+    public virtual int State { get; set; }
+    /// <summary>Whether the user is the store's own account rather than a staff member.</summary>
+    public virtual bool IsStore { get; set; }
 }
 
 /// <summary>

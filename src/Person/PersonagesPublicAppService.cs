@@ -10,13 +10,14 @@ using Volo.Abp.Domain.Repositories;
 using QuaviNia.XTime.Helper;
 using QuaviNia.XTime.Personage.Person;
 using QuaviNia.XTime.Personage.Person.Models;
-using QuaviNia.XTime.Personage.Person.Public.Dtos;
 using QuaviNia.XTime.Site.Site;
 using QuaviNia.XTime.Store.Person.Public;
 using QuaviNia.XTime.Store.Person.Public.Dtos;
 using QuaviNia.XTime.Store.Site;
 using QuaviNia.XTime.Store.Store;
 using QuaviNia.XTime.Store.User;
+using Categories = QuaviNia.XTime.Site.Site.Categories;
+using ICategoriesRepository = QuaviNia.XTime.Store.Site.ICategoriesRepository;
 
 namespace QuaviNia.XTime.Store.Person
 {
@@ -153,7 +154,7 @@ namespace QuaviNia.XTime.Store.Person
             // Store links are loaded once for the whole tenant and matched in memory. This avoids
             // one query per personage. The path goes from a non-store user linked to a personage,
             // through that user's staff record, to a live store.
-            var stores = (from s in queryable5 join u in queryable6 on (Guid?)s.Id equals u.UserId join t in queryable7 on u.StoreId equals t.Id select new { StoreUser = s, Store = t }).ToList();
+            var stores = (from s in queryable5 join u in queryable6 on (Guid?)s.UserId equals u.UserId join t in queryable7 on u.StoreId equals t.Id select new { StoreUser = s, Store = t }).ToList();
 
             IQueryable<PersonageCategories> queryable8 = await _personageCategoriesRepository.GetQueryableAsync();
             // Only categories marked IsHome are attached to each personage.
@@ -294,7 +295,7 @@ namespace QuaviNia.XTime.Store.Person
             queryable7 = from x in queryable7 where x.TenantId == CurrentTenant.Id && x.State == 0 select x;
             // Store links for the whole tenant are loaded once and matched in memory per
             // personage.
-            var stores = (from s in queryable5 join u in queryable6 on (Guid?)s.Id equals u.UserId join t in queryable7 on u.StoreId equals t.Id select new { StoreUser = s, Store = t }).ToList();
+            var stores = (from s in queryable5 join u in queryable6 on (Guid?)s.UserId equals u.UserId join t in queryable7 on u.StoreId equals t.Id select new { StoreUser = s, Store = t }).ToList();
 
             IQueryable<PersonageCategories> queryable8 = await _personageCategoriesRepository.GetQueryableAsync();
             // Only categories marked IsHome are attached.

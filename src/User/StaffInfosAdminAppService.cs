@@ -10,13 +10,10 @@ using Volo.Abp;
 using Volo.Abp.Application.Dtos;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Users;
-using QuaviNia.XTime.Common;
-using QuaviNia.XTime.Shop.User.Admin.Dtos;
 using QuaviNia.XTime.Site.Exceptions;
 using QuaviNia.XTime.Store.Store;
 using QuaviNia.XTime.Store.User.Admin.Dtos;
 using QuaviNia.XTime.Store.User.Manager;
-using QuaviNia.XTime.Wechat.API.Admin.Dtos;
 
 namespace QuaviNia.XTime.Store.User
 {

@@ -1,6 +1,5 @@
 using AutoMapper.Internal.Mappers;
 using Microsoft.EntityFrameworkCore;
-using SKIT.FlurlHttpClient.Wechat.Api.Models;
 using System.Linq.Dynamic.Core;
 using System.ComponentModel.DataAnnotations;
 using Microsoft.AspNetCore.Authorization;
@@ -11,19 +10,9 @@ using Volo.Abp.Caching;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Guids;
 using Volo.Abp.Users;
-using QuaviNia.XTime.Common;
-using QuaviNia.XTime.Shop.User.Admin.Dtos;
-using QuaviNia.XTime.Shop.Users;
 using QuaviNia.XTime.Site.Exceptions;
-using QuaviNia.XTime.Site.Policies;
-using QuaviNia.XTime.Site.TenantApps;
-using QuaviNia.XTime.Site.User.Admin.Dtos;
 using QuaviNia.XTime.Store.Store;
 using Volo.Abp.Security.Claims;
-using QuaviNia.XTime.Domain.Shared;
-using QuaviNia.XTime.Shop.Shop;
-using QuaviNia.XTime.Shop.User;
-using QuaviNia.XTime.Wechat.API.Admin.Dtos;
 using Microsoft.AspNetCore.Http;
 
 namespace QuaviNia.XTime.Store.User

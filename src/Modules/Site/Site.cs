@@ -1,11 +1,12 @@
 using Volo.Abp.Domain.Entities;
+using Volo.Abp.MultiTenancy;
 
 namespace QuaviNia.XTime.Site.Site;
 
 /// <summary>
 /// A site category (the master list that stores link to), as far as the Store module uses it.
 /// </summary>
-public class Categories : AggregateRoot<Guid>
+public class Categories : AggregateRoot<Guid>, IMultiTenant
 {
     public virtual Guid ChannelId { get; set; }
     public virtual string Title { get; set; }
@@ -19,4 +20,8 @@ public class Categories : AggregateRoot<Guid>
         Title = title;
         Sort = sort;
     }
+
+    public virtual Guid? TenantId { get; set; }
+    /// <summary>0 marks a live row.</summary>
+    public virtual int State { get; set; }
 }
