@@ -57,6 +57,7 @@ public class BaoFuTests(HostFixture host) : IClassFixture<HostFixture>
         var (store, client) = (Guid.NewGuid(), Guid.NewGuid());
         await host.InScopeAsync(async sp =>
         {
+            using var tenant = sp.GetRequiredService<ICurrentTenant>().Change(Tenant);
             await sp.GetRequiredService<IBfAccountConfigRepository>().InsertAsync(new BfAccountConfig(Guid.NewGuid(), org, "MER-" + org, "T1", ConfigJson), true);
             await sp.GetRequiredService<IStoresRepository>().InsertAsync(new Stores(store, Guid.Empty, storeCode, "Store " + storeCode), true);
             await sp.GetRequiredService<IApplicationClientsRepository>().InsertAsync(new ApplicationClients(client, Guid.Empty, "Mini", "{\"SubMchId\":\"SUB-1\"}"), true);

@@ -28,7 +28,7 @@ public class CustomerTests(HostFixture host) : IClassFixture<HostFixture>
     private async Task<Stores> StoreAsync()
     {
         var store = new Stores(Guid.NewGuid(), Guid.NewGuid(), "S" + Random.Shared.Next(100000), "Shop");
-        await host.InScopeAsync(sp => sp.GetRequiredService<IStoresRepository>().InsertAsync(store, autoSave: true));
+        await InTenantAsync(sp => sp.GetRequiredService<IStoresRepository>().InsertAsync(store, autoSave: true));
         return store;
     }
 
@@ -68,7 +68,7 @@ public class CustomerTests(HostFixture host) : IClassFixture<HostFixture>
     private async Task<Guid> StaffAsync(Stores store)
     {
         var staff = Guid.NewGuid();
-        await host.InScopeAsync(sp => sp.GetRequiredService<IStoreUsersRepository>()
+        await InTenantAsync(sp => sp.GetRequiredService<IStoreUsersRepository>()
             .InsertAsync(new Users(Guid.NewGuid(), staff, store.Id, "Ann", "1", "1", UserStatus.Pass, DateTime.Now), autoSave: true));
         return staff;
     }
