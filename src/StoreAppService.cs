@@ -1,4 +1,6 @@
 using QuaviNia.XTime.Store.Localization;
+using System.Linq.Dynamic.Core;
+using Volo.Abp.Application.Dtos;
 using Volo.Abp.Application.Services;
 
 namespace QuaviNia.XTime.Store;
@@ -13,4 +15,18 @@ public abstract class StoreAppService : ApplicationService
         LocalizationResource = typeof(StoreResource);
         ObjectMapperContext = typeof(StoreApplicationModule);
     }
+
+    /// <summary>
+    /// Sorts the query by the request's Sorting text (when given) and takes the request's page.
+    /// </summary>
+    protected virtual void ApplySortingAndPaging<T>(ref IQueryable<T> query, PagedAndSortedResultRequestDto input)
+    {
+        if (!string.IsNullOrWhiteSpace(input.Sorting))
+            query = query.OrderBy(input.Sorting);
+        query = ApplyPaging(query, input);
+    }
+
+    /// <summary>The request's page of the query.</summary>
+    protected virtual IQueryable<T> ApplyPaging<T>(IQueryable<T> query, IPagedResultRequest input)
+        => query.PageBy(input);
 }

@@ -99,5 +99,9 @@ public class StorePublicApplicationAutoMapperProfile : Profile
         CreateMap<Personages, PersonagesPageResponseDto>(MemberList.Source); 
         //个性专栏
         CreateMap<Personages, PersonageSpecialColumnsPageResponseDto>(MemberList.Source); 
+        CreateMap<AppointmentOrders, Appointment.App.Dtos.AppointmentOrdersCreateResponseDto>(MemberList.Source);
+        CreateMap<AppointmentOrders, Appointment.App.Dtos.AppointmentOrdersPageResponseDto>(MemberList.Source);
+        CreateMap<AppointmentOrders, Appointment.App.Dtos.AppointmentOrdersDto>(MemberList.Source);
+        CreateMap<Store.Stores, Appointment.App.Dtos.AppointmentOrdersDtoStore>(MemberList.Source);
     }
 }

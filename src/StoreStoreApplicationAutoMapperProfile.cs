@@ -128,5 +128,10 @@ public class StoreStoreApplicationAutoMapperProfile : Profile
         CreateMap<Navigations,NavigationsCreateResponseDto>(MemberList.Source);
 		
         CreateMap<Navigations,NavigationsUpdateResponseDto>(MemberList.Source);
+        CreateMap<AppointmentOrders, Appointment.Store.Dtos.AppointmentOrdersPageResponseDto>(MemberList.Source);
+        CreateMap<Stores, Appointment.Store.Dtos.AppointmentOrdersPageResponseDtoStore>(MemberList.Source);
+        CreateMap<AppointmentSKUCategories, Appointment.Dtos.AppointmentSKUCategoriesDto>(MemberList.Source);
+        CreateMap<Appointment.Dtos.AppointmentSKUCategoriesCreateDto, AppointmentSKUCategories>(MemberList.Source);
+        CreateMap<Appointment.Dtos.AppointmentSKUCategoriesUpdateDto, AppointmentSKUCategories>(MemberList.Source);
     }
 }

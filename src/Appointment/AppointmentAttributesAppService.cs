@@ -1,10 +1,8 @@
-using QuaviNia.XTime.Store.Entities;
 using Microsoft.AspNetCore.Authorization;
 using System.Security.Cryptography;
 using Volo.Abp.Application.Dtos;
 using Volo.Abp.Authorization;
 using Volo.Abp.Data;
-using static QuaviNia.XTime.Store.Permissions.AppointmentAttributesPermissions;
 using QuaviNia.XTime.Store.Appointment.Dtos;
 
 namespace QuaviNia.XTime.Store.Appointment

@@ -14,7 +14,6 @@ using QuaviNia.XTime.Site.Exceptions;
 using QuaviNia.XTime.Store;
 using QuaviNia.XTime.Store.Appointment.App.Dtos;
 using QuaviNia.XTime.Store.Appointment.Manager;
-using QuaviNia.XTime.Store.Appointment.Store.Dtos;
 using QuaviNia.XTime.Store.Store;
 using Stores = QuaviNia.XTime.Store.Store.Stores;
 using AppointmentOrdersDtoStore = QuaviNia.XTime.Store.Appointment.App.Dtos.AppointmentOrdersDtoStore;

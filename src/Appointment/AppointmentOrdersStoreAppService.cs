@@ -44,7 +44,7 @@ namespace QuaviNia.XTime.Store.Appointment
             var storeUser = await _storeUsersRepository.FirstOrDefaultAsync(x => x.UserId == CurrentUser.Id).ConfigureAwait(false);
             if (storeUser == null)
             {
-                throw new Site.Exceptions.DataNotExistsErrorException(nameof(storeUser));
+                throw new QuaviNia.XTime.Site.Exceptions.DataNotExistsErrorException(nameof(storeUser));
             }
             var queryable = await _appointmentOrdersRepository.GetQueryableAsync().ConfigureAwait(false);
             // The shop filter is always applied, so staff never see another shop's orders; the
@@ -98,14 +98,14 @@ namespace QuaviNia.XTime.Store.Appointment
             var storeUser = await _storeUsersRepository.FirstOrDefaultAsync(x => x.UserId == CurrentUser.Id).ConfigureAwait(false);
             if (storeUser == null)
             {
-                throw new Site.Exceptions.DataNotExistsErrorException(nameof(storeUser));
+                throw new QuaviNia.XTime.Site.Exceptions.DataNotExistsErrorException(nameof(storeUser));
             }
             // Matching on both id and store makes an order of another shop look the same as a
             // missing one.
             var order = await _appointmentOrdersRepository.FirstOrDefaultAsync(x => x.Id == id && x.StoreId == storeUser.StoreId).ConfigureAwait(false);
             if (order == null)
             {
-                throw new Site.Exceptions.DataNotExistsErrorException(nameof(id));
+                throw new QuaviNia.XTime.Site.Exceptions.DataNotExistsErrorException(nameof(id));
             }
 
             var orderDto = ObjectMapper.Map<AppointmentOrders, AppointmentOrdersDto>(order);
@@ -126,13 +126,13 @@ namespace QuaviNia.XTime.Store.Appointment
             var storeUser = await _storeUsersRepository.FirstOrDefaultAsync(x => x.UserId == CurrentUser.Id).ConfigureAwait(false);
             if (storeUser == null)
             {
-                throw new Site.Exceptions.DataNotExistsErrorException(nameof(storeUser));
+                throw new QuaviNia.XTime.Site.Exceptions.DataNotExistsErrorException(nameof(storeUser));
             }
             // Same shop check as the read path, so staff can only change orders of their own shop.
             var order = await _appointmentOrdersRepository.FirstOrDefaultAsync(x => x.Id == id && x.StoreId == storeUser.StoreId).ConfigureAwait(false);
             if (order == null)
             {
-                throw new Site.Exceptions.DataNotExistsErrorException(nameof(id));
+                throw new QuaviNia.XTime.Site.Exceptions.DataNotExistsErrorException(nameof(id));
             }
             // Status and remark are always both overwritten from the input, so a null remark in
             // the request is passed on as is.

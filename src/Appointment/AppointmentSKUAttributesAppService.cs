@@ -1,5 +1,4 @@
 using Volo.Abp.Application.Dtos;
-using QuaviNia.XTime.Common.Enums;
 using QuaviNia.XTime.Store.Appointment.Dtos;
 
 namespace QuaviNia.XTime.Store.Appointment

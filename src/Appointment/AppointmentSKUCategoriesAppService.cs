@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Volo.Abp.Application.Dtos;
 using Volo.Abp.Application.Services;
 using Volo.Abp.Domain.Repositories;
-using QuaviNia.XTime.Common.Enums;
 using QuaviNia.XTime.Store.Appointment.Dtos;
 
 namespace QuaviNia.XTime.Store.Appointment

@@ -26,7 +26,7 @@ namespace QuaviNia.XTime.Store.Appointment
         private readonly IStoresRepository _storesRepository;
         private readonly IAppointmentSKUInfosRepository _appointmentSKUInfosRepository;
         private readonly IAppointmentSKUCategoriesRepository _appointmentSKUCategoriesRepository;
-        private readonly ICategoriesRepository _categoriesRepository;
+        private readonly QuaviNia.XTime.Store.Site.ICategoriesRepository _categoriesRepository;
         private readonly IStoreInfosRepository _storeInfosRepository;
 
         public AppointmentSKUsPublicAppService(
@@ -38,7 +38,7 @@ namespace QuaviNia.XTime.Store.Appointment
             IStoresRepository storesRepository,
             IAppointmentSKUInfosRepository appointmentSKUInfosRepository,
             IAppointmentSKUCategoriesRepository appointmentSKUCategoriesRepository,
-            ICategoriesRepository categoriesRepository,
+            QuaviNia.XTime.Store.Site.ICategoriesRepository categoriesRepository,
             IStoreInfosRepository storeInfosRepository)
         {
             _appointmentSKUsRepository = appointmentSKUsRepository;
@@ -75,7 +75,7 @@ namespace QuaviNia.XTime.Store.Appointment
             // Only enabled base attribute categories of the shop's channel are used. Each empty
             // step below returns the response as built so far, so Categories or SKUs can stay at
             // their defaults.
-            var categories = await _appointmentCategoriesRepository.GetListAsync(x => x.ChannelId == store.ChannelId && x.Type == AppointmentSKUCategoryType.BaseAttribute && x.Status == Site.CategoryStatus.Enabled).ConfigureAwait(false);
+            var categories = await _appointmentCategoriesRepository.GetListAsync(x => x.ChannelId == store.ChannelId && x.Type == Enum.Appointment.AppointmentCategoriesType.BaseAttribute && x.Status == 1).ConfigureAwait(false);
             if (!categories.Any())
             {
                 return response;
@@ -112,7 +112,7 @@ namespace QuaviNia.XTime.Store.Appointment
 
             // Only enabled services are listed. They are fetched after the categories, so
             // categories can come back with no services.
-            var skus = await _appointmentSKUsRepository.GetListAsync(x => x.StoreId == storeId && x.Status == AppointmentSKUStatus.Enabled).ConfigureAwait(false);
+            var skus = await _appointmentSKUsRepository.GetListAsync(x => x.StoreId == storeId && x.Status == 1).ConfigureAwait(false);
             if (!skus.Any())
             {
                 return response;
@@ -131,11 +131,7 @@ namespace QuaviNia.XTime.Store.Appointment
         public virtual async Task<PagedResultDto<AppointmentSKUsPageResponseDto>> GetPageAsync(AppointmentSKUsPageRequestDto input)
         {
             PagedResultDto<AppointmentSKUsPageResponseDto> response = new();
-            // The paging and sorting applied below use a fresh default request, not anything from
-            // input, so the result is always the whole channel, ordered by Sort descending.
             IQueryable<AppointmentSKUs> queryable = await _appointmentSKUsRepository.GetQueryableAsync().ConfigureAwait(false);
-            PagedAndSortedResultRequestDto pager = new();
-            ApplySortingAndPaging(ref queryable, pager);
             // The inner join drops any service whose StoreId has no matching store row, so the
             // count and items include only services with an existing store.
             var query = from p in queryable
@@ -150,6 +146,7 @@ namespace QuaviNia.XTime.Store.Appointment
             List<AppointmentSKUsPageResponseDto> gameList = new();
             if (count != 0)
             {
+                ApplySortingAndPaging(ref query, input);
                 var data = await AsyncExecuter.ToListAsync(query).ConfigureAwait(false);
                 var skuIds = data.Select(x => x.sku.Id).ToList();
                 // Store ids repeat once per service of the same shop. Contains is unaffected by
@@ -176,11 +173,11 @@ namespace QuaviNia.XTime.Store.Appointment
                     var dto = new AppointmentSKUsPageResponseDto
                     {
                         Id = d.sku.Id,
-                        SKUName = d.sku.SKUName,
-                        SKUImageUrl = d.sku.SKUImages.Split('|').FirstOrDefault(),
-                        StoreName = d.store.StoreName,
-                        SKUPriceMin = d.sku.SKUPriceMin,
-                        SKUPriceMax = d.sku.SKUPriceMax,
+                        SKUName = d.sku.Title,
+                        SKUImageUrl = d.sku.Images?.Split('|').FirstOrDefault(),
+                        StoreName = d.store.Name,
+                        SKUPriceMin = d.sku.Price,
+                        SKUPriceMax = d.sku.MarketPrice,
                         StoreResidualTimes = d.storeInfo.ResidualTimes,
                         UserResidualTimes = 0,
                     };
@@ -229,18 +226,18 @@ namespace QuaviNia.XTime.Store.Appointment
                 Id = store.Id,
                 BusinessStartTime = store.BusinessStartTime,
                 BusinessEndTime = store.BusinessEndTime,
-                Name = store.StoreName,
+                Name = store.Name,
                 Address = store.Address,
                 MainImages = store.MainImages.Split('|').ToList(),
                 LicenseImages = store.LicenseImages.Split('|').ToList(),
-                Status = store.StoreStatus,
+                Status = (int)store.Status,
                 ResidualTimes = storeInfo.ResidualTimes,
             };
             #endregion
 
             #region 项目属性
 
-            var skuInfo = await _appointmentSKUInfosRepository.FirstOrDefaultAsync(x => x.AppointmentSKUId == id).ConfigureAwait(false);
+            var skuInfo = await _appointmentSKUInfosRepository.FirstOrDefaultAsync(x => x.SKUId == id).ConfigureAwait(false);
 
             // With no detail row SKUInfos stays an empty object, so callers never see null here.
             skuDto.SKUInfos = new();
@@ -285,8 +282,7 @@ namespace QuaviNia.XTime.Store.Appointment
                     {
                         sameCategoryAttribute.ForEach(r =>
                         {
-                            // Each attribute entry carries its category's Id, not the attribute's.
-                            attributeList.Add(new() { Id = x.Id, Code = r.Code, Name = r.Name });
+                            attributeList.Add(new() { Id = r.Id, Code = r.Code, Name = r.Name });
                         });
                     }
                     skuDto.Attributes.Add(new()

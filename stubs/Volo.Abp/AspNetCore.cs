@@ -146,6 +146,8 @@ namespace Volo.Abp.AspNetCore.Mvc
             var template = "api/app/" + controllerRoute;
             var id = action.Parameters.FirstOrDefault(p => p.ParameterName.Equals("id", StringComparison.OrdinalIgnoreCase));
             if (id != null && IsSimple(id.ParameterType)) template += "/{" + id.ParameterName + "}";
+            // A composite id (a key class) puts each of its parts in the route, as ABP does.
+            else if (id != null) foreach (var part in id.ParameterType.GetProperties()) template += "/{" + part.Name + "}";
             if (actionName.Length > 0) template += "/" + Kebab(actionName);
 
             action.Selectors.Clear();
@@ -161,7 +163,7 @@ namespace Volo.Abp.AspNetCore.Mvc
             {
                 if (parameter.BindingInfo?.BindingSource != null) continue;
                 var type = Nullable.GetUnderlyingType(parameter.ParameterType) ?? parameter.ParameterType;
-                if (id == parameter && IsSimple(type))
+                if (id == parameter)
                     parameter.BindingInfo = new BindingInfo { BindingSource = BindingSource.Path };
                 else if (typeof(IFormFile).IsAssignableFrom(type) || HasFormFile(type))
                     parameter.BindingInfo = new BindingInfo { BindingSource = BindingSource.Form };

@@ -19,4 +19,7 @@ public class Categories : AggregateRoot<Guid>
         Title = title;
         Sort = sort;
     }
+
+    /// <summary>Short texts of the category, joined by ','.</summary>
+    public virtual string Contents { get; set; }
 }
