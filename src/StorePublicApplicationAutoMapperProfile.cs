@@ -100,5 +100,9 @@ public class StorePublicApplicationAutoMapperProfile : Profile
         //个性专栏
         CreateMap<Personages, PersonageSpecialColumnsPageResponseDto>(MemberList.Source); 
         CreateMap<QuaviNia.XTime.Store.Common.ChannelTags, QuaviNia.XTime.Store.Common.Public.Dtos.ChannelTagsPageDto>(MemberList.Source);
+        CreateMap<AppointmentOrders, Appointment.App.Dtos.AppointmentOrdersCreateResponseDto>(MemberList.Source);
+        CreateMap<AppointmentOrders, Appointment.App.Dtos.AppointmentOrdersPageResponseDto>(MemberList.Source);
+        CreateMap<AppointmentOrders, Appointment.App.Dtos.AppointmentOrdersDto>(MemberList.Source);
+        CreateMap<Store.Stores, Appointment.App.Dtos.AppointmentOrdersDtoStore>(MemberList.Source);
     }
 }

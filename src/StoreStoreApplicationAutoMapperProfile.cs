@@ -143,5 +143,10 @@ public class StoreStoreApplicationAutoMapperProfile : Profile
         CreateMap<string, List<Store.App.Dtos.StoreEmailConfigDto>>().ConvertUsing(s => QuaviNia.XTime.Helper.JsonHelper.Deserialize<List<Store.App.Dtos.StoreEmailConfigDto>>(s) ?? new List<Store.App.Dtos.StoreEmailConfigDto>());
         CreateMap<CurrentUserDto, Store.App.Dtos.StoreCustomerUserDto>(MemberList.Source);
         CreateMap<Stores, Store.App.Dtos.StoreCustomersStoreDto>(MemberList.Source);
+        CreateMap<AppointmentOrders, Appointment.Store.Dtos.AppointmentOrdersPageResponseDto>(MemberList.Source);
+        CreateMap<Stores, Appointment.Store.Dtos.AppointmentOrdersPageResponseDtoStore>(MemberList.Source);
+        CreateMap<AppointmentSKUCategories, Appointment.Dtos.AppointmentSKUCategoriesDto>(MemberList.Source);
+        CreateMap<Appointment.Dtos.AppointmentSKUCategoriesCreateDto, AppointmentSKUCategories>(MemberList.Source);
+        CreateMap<Appointment.Dtos.AppointmentSKUCategoriesUpdateDto, AppointmentSKUCategories>(MemberList.Source);
     }
 }

@@ -177,7 +177,7 @@ namespace Volo.Abp.AspNetCore.Mvc
             {
                 if (parameter.BindingInfo?.BindingSource != null) continue;
                 var type = Nullable.GetUnderlyingType(parameter.ParameterType) ?? parameter.ParameterType;
-                if (id == parameter && IsSimple(type))
+                if (id == parameter)
                     parameter.BindingInfo = new BindingInfo { BindingSource = BindingSource.Path };
                 else if (id == parameter) continue; // a composite key binds from its route parts
                 else if (typeof(IFormFile).IsAssignableFrom(type) || HasFormFile(type))

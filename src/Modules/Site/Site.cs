@@ -28,6 +28,8 @@ public class Categories : AggregateRoot<Guid>, IMultiTenant
     public virtual Guid? TenantId { get; set; }
     /// <summary>0 marks a live row.</summary>
     public virtual int State { get; set; }
+    /// <summary>Short texts of the category, joined by ','.</summary>
+    public virtual string Contents { get; set; }
 }
 
 /// <summary>
