@@ -128,5 +128,8 @@ public class StoreStoreApplicationAutoMapperProfile : Profile
         CreateMap<Navigations,NavigationsCreateResponseDto>(MemberList.Source);
 		
         CreateMap<Navigations,NavigationsUpdateResponseDto>(MemberList.Source);
+        // The SKU lists inside the goods maps above.
+        CreateMap<QuaviNia.XTime.Shop.Goods.Admin.Dto.GoodsDetailDtoGoodsSku, StoreGoodsDetailDtoGoodsSku>(MemberList.Source);
+        CreateMap<StoreGoodsSkuRequestDto, QuaviNia.XTime.Shop.Goods.Admin.Dto.GoodsSkuRequestDto>(MemberList.Source);
     }
 }

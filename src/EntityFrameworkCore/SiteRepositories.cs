@@ -16,3 +16,11 @@ public class UserRelationshipsRepository(XTimeDbContext dbContext, IServiceProvi
 /// <summary>The application clients.</summary>
 public class ApplicationClientsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
     : EfCoreRepository<XTimeDbContext, ApplicationClients, Guid>(dbContext, serviceProvider), IApplicationClientsRepository;
+
+/// <summary>The sites.</summary>
+public class SitesRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, QuaviNia.XTime.Site.Site.Sites, Guid>(dbContext, serviceProvider), QuaviNia.XTime.Site.Site.ISitesRepository;
+
+/// <summary>The channels.</summary>
+public class ChannelsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, QuaviNia.XTime.Site.Site.Channels, Guid>(dbContext, serviceProvider), QuaviNia.XTime.Site.Site.IChannelsRepository;

@@ -34,3 +34,7 @@ public class AdvertSpacesRepository(XTimeDbContext dbContext, IServiceProvider s
 /// <summary>Store-article link rows.</summary>
 public class StoreArticlesRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
     : EfCoreRepository<XTimeDbContext, QuaviNia.XTime.Store.Article.Articles>(dbContext, serviceProvider), IStoreArticlesRepository;
+
+/// <summary>The stores' goods links.</summary>
+public class StoreGoodsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, QuaviNia.XTime.Store.Store.Goods>(dbContext, serviceProvider), IStoreGoodsRepository;

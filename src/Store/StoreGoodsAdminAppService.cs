@@ -1,11 +1,8 @@
 using Volo.Abp.Application.Dtos;
 using Volo.Abp.Application.Services;
 using QuaviNia.XTime.Shop.Goods;
-using QuaviNia.XTime.Store.Store.DTO;
-using QuaviNia.XTime.Infrastructure;
 using Microsoft.EntityFrameworkCore;
 using QuaviNia.XTime.Site.Site;
-using QuaviNia.XTime.Store.Goods;
 
 namespace QuaviNia.XTime.Store.Store
 {
@@ -28,10 +25,10 @@ namespace QuaviNia.XTime.Store.Store
         /// </summary>
         private readonly Shop.Goods.IGoodsSkuRepository _goodsSkuRepository;
         /// <summary>
-        /// Qualified as Goods, which from this namespace resolves to QuaviNia.XTime.Store.Goods,
-        /// not the Shop goods repository.
+        /// Qualified as Shop.Goods: within this namespace a bare Goods is the store-goods entity,
+        /// not the Shop goods namespace.
         /// </summary>
-        private readonly Goods.IGoodsRepository _goodsRepository;
+        private readonly Shop.Goods.IGoodsRepository _goodsRepository;
         private readonly IGoodsCategoriesRepository _goodsCategoriesRepository;
 
         /// <summary>
@@ -45,7 +42,7 @@ namespace QuaviNia.XTime.Store.Store
             ISitesRepository sitesRepository,
             IChannelsRepository channelsRepository, 
             Shop.Goods.IGoodsSkuRepository goodsSkuRepository,
-            Goods.IGoodsRepository goodsRepository,
+            Shop.Goods.IGoodsRepository goodsRepository,
             IGoodsCategoriesRepository goodsCategoriesRepository)
         {
             _storeGoodsRepository = storeGoodsRepository;

@@ -10,11 +10,9 @@ using QuaviNia.XTime.Shop.Goods;
 using QuaviNia.XTime.Shop.Goods.Public.Dto;
 using QuaviNia.XTime.Shop.Marketing;
 using QuaviNia.XTime.Shop.Marketing.Dto.Public;
-using QuaviNia.XTime.Shop.Marketing.Interface;
 using QuaviNia.XTime.Shop.Order;
 using QuaviNia.XTime.Site.Exceptions;
 using QuaviNia.XTime.Site.Site;
-using QuaviNia.XTime.Store.Goods;
 using QuaviNia.XTime.Store.Store.Public.Dtos;
 
 namespace QuaviNia.XTime.Store.Store;
@@ -389,6 +387,7 @@ public class StoreGoodsPublicAppService(ILogger<StoreGoodsPublicAppService> logg
                         {
                             MarketingId = marketingModel.Id,
                             MarketingTag = marketingModel.Tag,//营销Tag
+                            Title = marketingModel.Title,
                             MarketingEndTime = marketingModel.EndTime,
                             MarketingStartTime = marketingModel.StartTime,
                             MarketingType = marketingModel.Type,
@@ -408,9 +407,9 @@ public class StoreGoodsPublicAppService(ILogger<StoreGoodsPublicAppService> logg
                                 // stock. Everything else uses the SKU stock. Example: 30 sold with
                                 // 70 left gives 30 / 100 = 0.30, rounded to two places.
                                 if (marketingModel.Type == ShopMarketingType.Flash || (marketingModel.Type == ShopMarketingType.Limited && marketingActivityItem.GoodType == ShopMarketingGoodType.All))//限量折扣活动与秒杀可以设置库存，已耦合处理
-                                    shopGoodsSkuPageResponse.MarketingInfo.Progress = Math.Round((decimal)orderCount / (orderCount + marketingActivityItem.Stock), 2);
+                                    shopGoodsSkuPageResponse.MarketingInfo.Progress = Math.Round((decimal)orderCount / Math.Max(orderCount + marketingActivityItem.Stock, 1), 2);
                                 else//都不符合的情况下取单规格原始库存
-                                    shopGoodsSkuPageResponse.MarketingInfo.Progress = Math.Round((decimal)orderCount / (orderCount + item.GoodsSku.Stock), 2);
+                                    shopGoodsSkuPageResponse.MarketingInfo.Progress = Math.Round((decimal)orderCount / Math.Max(orderCount + item.GoodsSku.Stock, 1), 2);
 
                                 shopGoodsSkuPageResponse.MarketingInfo.MarketingGoodsId = marketingActivityItem.GoodsId;
                                 shopGoodsSkuPageResponse.MarketingInfo.MarketingGoodsSkuId = marketingActivityItem.SkuId;
@@ -443,9 +442,9 @@ public class StoreGoodsPublicAppService(ILogger<StoreGoodsPublicAppService> logg
                                 // This uses the same progress rule as the single-activity branch,
                                 // but takes stock and GoodType from the matched activity row.
                                 if (marketingInfo.MarketingType == ShopMarketingType.Flash || (marketingInfo.MarketingType == ShopMarketingType.Limited && marketingInfo.GoodType == ShopMarketingGoodType.All))//限量折扣活动与秒杀可以设置库存，已耦合处理
-                                    shopGoodsSkuPageResponse.MarketingInfo.Progress = Math.Round((decimal)orderCount / (orderCount + marketingInfo.Stock), 2);
+                                    shopGoodsSkuPageResponse.MarketingInfo.Progress = Math.Round((decimal)orderCount / Math.Max(orderCount + marketingInfo.Stock, 1), 2);
                                 else//都不符合的情况下取单规格原始库存
-                                    shopGoodsSkuPageResponse.MarketingInfo.Progress = Math.Round((decimal)orderCount / (orderCount + item.GoodsSku.Stock), 2);
+                                    shopGoodsSkuPageResponse.MarketingInfo.Progress = Math.Round((decimal)orderCount / Math.Max(orderCount + item.GoodsSku.Stock, 1), 2);
                             }
                         }
                     }

@@ -12,7 +12,6 @@ using QuaviNia.XTime.Shop.Goods;
 using QuaviNia.XTime.Shop.Goods.Admin.Dto;
 using QuaviNia.XTime.Site.Exceptions;
 using QuaviNia.XTime.Site.Site;
-using QuaviNia.XTime.Store.Goods;
 using QuaviNia.XTime.Store.Store.Store.Dtos;
 
 namespace QuaviNia.XTime.Store.Store
@@ -228,7 +227,7 @@ namespace QuaviNia.XTime.Store.Store
                 }
 
             });
-            Goods goods = (await _storeGoodsRepository.GetListAsync(x => x.GoodsId == id).ConfigureAwait(false)).FirstOrDefault();
+            Goods goods = (await _storeGoodsRepository.GetListAsync(x => x.GoodsId == id && x.StoreId == storeUser.StoreId).ConfigureAwait(false)).FirstOrDefault();
             if (goods != null)
             {
                 // The stored config is overwritten with the freshly built one, not merged with it.
@@ -485,6 +484,54 @@ namespace QuaviNia.XTime.Store.Store
         public async Task<PagedResultDto<GoodsSkuPageResponseDto>> GoodsSkuPageAsync(GoodsSkuPageRequestDto input)
         {
             var response = new PagedResultDto<GoodsSkuPageResponseDto>();
+            var storeUser = (await _storeUsersRepository.GetQueryableAsync().ConfigureAwait(false)).FirstOrDefault(x => x.UserId == CurrentUser.Id);
+            if (storeUser == null)
+                throw new DataNotExistsErrorException(nameof(storeUser));
+            var store = await _storesRepository.FindAsync(x => x.Id == storeUser.StoreId).ConfigureAwait(false);
+            if (store == null)
+                throw new DataNotExistsErrorException(nameof(store));
+            if (await _sitesRepository.FindAsync(x => x.Code == input.SiteCode).ConfigureAwait(false) == null)
+                throw new DataNotExistsErrorException("site");
+            if (await _channelsRepository.FindAsync(x => x.Code == input.ChannelCode).ConfigureAwait(false) == null)
+                throw new DataNotExistsErrorException("channel");
+
+            // One row per SKU of the store's goods in the site and channel, newest goods first.
+            var goodsCategoriesQuery = await _goodsCategoriesRepository.GetQueryableAsync().ConfigureAwait(false);
+            var query = (await _storeGoodsRepository.GetQueryableAsync().ConfigureAwait(false)).Where(x => x.StoreId == store.Id)
+                .Join(await _goodsRepository.GetQueryableAsync().ConfigureAwait(false), storeGoods => storeGoods.GoodsId, goods => goods.Id, (storeGoods, goods) => goods)
+                .Join(await _goodsSkuRepository.GetQueryableAsync().ConfigureAwait(false), goods => goods.Id, sku => sku.GoodsId, (goods, sku) => new { goods, sku })
+                .Where(x => x.goods.SiteCode == input.SiteCode && x.goods.ChannelCode == input.ChannelCode)
+                .WhereIf(input.CategoryId != null && input.CategoryId != Guid.Empty, x => goodsCategoriesQuery.Any(c => c.GoodsId == x.goods.Id && c.CategoryId == input.CategoryId))
+                .WhereIf(!String.IsNullOrEmpty(input.Keyword), x => x.goods.Name.Contains(input.Keyword) || x.sku.Specifications.Contains(input.Keyword))
+                .WhereIf(input.Status != null, x => x.goods.Status == input.Status);
+            var totalCount = query.Count();
+            var items = query.OrderByDescending(x => x.goods.CreationTime).ThenBy(x => x.sku.Sort)
+                .Skip(input.GetSkipCount()).Take(input.PageSize)
+                .Select(x => new GoodsSkuPageResponseDto
+                {
+                    GoodsId = x.goods.Id,
+                    GoodsName = x.goods.Name,
+                    SkuId = x.sku.Id,
+                    Specifications = x.sku.Specifications,
+                    Price = x.sku.Price,
+                    Stock = x.sku.Stock,
+                    Thumb = x.sku.Thumb
+                }).ToList();
+            // As on the goods page: SKUs are marked only when both window ends are given.
+            if (items.Any() && input.MarketingStartTime != null && input.MarketingEndTime != null)
+            {
+                var marketingGoodSkuIds = await _shopGoodsAdminAppService.CheckMarketingGoodSku(input.MarketingStartTime.Value, input.MarketingEndTime.Value, items.Select(x => x.SkuId).ToList()).ConfigureAwait(false);
+                foreach (var item in items)
+                {
+                    (Guid goodsSkuId, Guid marketingId) tuple = marketingGoodSkuIds.FirstOrDefault(m => m.goodsSkuId == item.SkuId);
+                    if (tuple.goodsSkuId != Guid.Empty && tuple.marketingId != Guid.Empty)
+                    {
+                        item.IsMarketing = true;
+                        item.MarketingId = tuple.marketingId;
+                    }
+                }
+            }
+            response = new PagedResultDto<GoodsSkuPageResponseDto>(totalCount, items);
             return response;
         }
     }

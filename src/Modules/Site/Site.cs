@@ -20,3 +20,43 @@ public class Categories : AggregateRoot<Guid>
         Sort = sort;
     }
 }
+
+/// <summary>
+/// A site, as far as the Store module uses it. WholesalerAttributionType: 1 wholesale orders
+/// belong to the cashier, 2 to the referee inviter, other values to neither.
+/// </summary>
+public class Sites : AggregateRoot<Guid>
+{
+    public virtual string Code { get; set; }
+    public virtual int WholesalerAttributionType { get; set; }
+
+    protected Sites() { }
+
+    public Sites(Guid id, string code, int wholesalerAttributionType = 0) : base(id)
+    {
+        Code = code;
+        WholesalerAttributionType = wholesalerAttributionType;
+    }
+}
+
+/// <summary>A sales channel of a site, as far as the Store module uses it.</summary>
+public class Channels : AggregateRoot<Guid>
+{
+    public virtual string Code { get; set; }
+    /// <summary>Kind of channel (a ChannelType value).</summary>
+    public virtual int Type { get; set; }
+
+    protected Channels() { }
+
+    public Channels(Guid id, string code, int type = 0) : base(id)
+    {
+        Code = code;
+        Type = type;
+    }
+}
+
+/// <summary>The sites.</summary>
+public interface ISitesRepository : Volo.Abp.Domain.Repositories.IRepository<Sites, Guid> { }
+
+/// <summary>The channels.</summary>
+public interface IChannelsRepository : Volo.Abp.Domain.Repositories.IRepository<Channels, Guid> { }
