@@ -131,5 +131,9 @@ public class StoreStoreApplicationAutoMapperProfile : Profile
         // The SKU lists inside the goods maps above.
         CreateMap<QuaviNia.XTime.Shop.Goods.Admin.Dto.GoodsDetailDtoGoodsSku, StoreGoodsDetailDtoGoodsSku>(MemberList.Source);
         CreateMap<StoreGoodsSkuRequestDto, QuaviNia.XTime.Shop.Goods.Admin.Dto.GoodsSkuRequestDto>(MemberList.Source);
+        // Store orders page: goods lines with their activity and after-sale request.
+        CreateMap<QuaviNia.XTime.Shop.Order.OrderGoods, QuaviNia.XTime.Shop.Order.Dto.Admin.ShopOrderGoodsDto>(MemberList.Source);
+        CreateMap<QuaviNia.XTime.Shop.Marketing.Marketing, QuaviNia.XTime.Shop.Order.Dto.Admin.MarketingInfoDto>(MemberList.Source);
+        CreateMap<QuaviNia.XTime.Shop.Order.AfterSalesOrders, QuaviNia.XTime.Shop.Order.Dto.Admin.AfterSalesOrderInfo>(MemberList.Source);
     }
 }

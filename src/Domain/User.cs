@@ -51,3 +51,16 @@ public interface IStaffInfosRepository : IRepository<StaffInfos, Guid>
 public interface IUsersRepository : IRepository<IdentityUser, Guid>
 {
 }
+
+/// <summary>
+/// The users' NickName and MobileNumber extra properties, kept in columns of their own as well so
+/// that queries can filter on them.
+/// </summary>
+public class IdentityUserExtraColumnsConfiguration : Microsoft.EntityFrameworkCore.IEntityTypeConfiguration<IdentityUser>
+{
+    public void Configure(Microsoft.EntityFrameworkCore.Metadata.Builders.EntityTypeBuilder<IdentityUser> builder)
+    {
+        builder.Property<string>("NickName");
+        builder.Property<string>("MobileNumber");
+    }
+}

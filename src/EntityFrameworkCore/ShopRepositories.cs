@@ -45,3 +45,27 @@ public class MarketingActivityGoodsRepository(XTimeDbContext dbContext, IService
 /// <summary>The orders' goods lines.</summary>
 public class OrderGoodsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
     : EfCoreRepository<XTimeDbContext, OrderGoods, Guid>(dbContext, serviceProvider), IOrderGoodsRepository;
+
+/// <summary>The orders.</summary>
+public class OrdersRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, Orders, Guid>(dbContext, serviceProvider), IOrdersRepository;
+
+/// <summary>The total orders.</summary>
+public class TotalOrdersRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, TotalOrders, Guid>(dbContext, serviceProvider), ITotalOrdersRepository;
+
+/// <summary>The orders' consignees.</summary>
+public class OrderAddressesRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, OrderAddresses, Guid>(dbContext, serviceProvider), IOrderAddressesRepository;
+
+/// <summary>The orders' parcels.</summary>
+public class OrderLogisticsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, OrderLogistics, Guid>(dbContext, serviceProvider), IOrderLogisticsRepository;
+
+/// <summary>The after-sales orders.</summary>
+public class AfterSalesOrdersRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, AfterSalesOrders, Guid>(dbContext, serviceProvider), IAfterSalesOrdersRepository;
+
+/// <summary>The refunds handed to the payment provider.</summary>
+public class OrderPaySplitRefundApplyRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, OrderPaySplitRefundApply, Guid>(dbContext, serviceProvider), IOrderPaySplitRefundApplyRepository;

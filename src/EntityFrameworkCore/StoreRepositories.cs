@@ -38,3 +38,15 @@ public class StoreArticlesRepository(XTimeDbContext dbContext, IServiceProvider 
 /// <summary>The stores' goods links.</summary>
 public class StoreGoodsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
     : EfCoreRepository<XTimeDbContext, QuaviNia.XTime.Store.Store.Goods>(dbContext, serviceProvider), IStoreGoodsRepository;
+
+/// <summary>The stores' orders.</summary>
+public class StoreOrdersRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, StoreOrders, Guid>(dbContext, serviceProvider), IStoreOrdersRepository;
+
+/// <summary>The stores' payment channels.</summary>
+public class StorePaymentChannelsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, PaymentChannels, Guid>(dbContext, serviceProvider), IStorePaymentChannelsRepository;
+
+/// <summary>The suppliers.</summary>
+public class SupplierRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, QuaviNia.XTime.Store.Supplier.Supplier, Guid>(dbContext, serviceProvider), QuaviNia.XTime.Store.Supplier.ISupplierRepository;

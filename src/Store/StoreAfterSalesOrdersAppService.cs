@@ -17,6 +17,7 @@ using QuaviNia.XTime.Shop.Order;
 using QuaviNia.XTime.Shop.Shop;
 using QuaviNia.XTime.Shop.Shop.Dto.ShopAfterSalesOrder;
 using QuaviNia.XTime.Site.Application;
+using QuaviNia.XTime.Site.Exceptions;
 using QuaviNia.XTime.Store.Store.App.Dtos;
 
 namespace QuaviNia.XTime.Store.Store
@@ -60,9 +61,25 @@ namespace QuaviNia.XTime.Store.Store
         /// <returns></returns>
         public async Task<CreateShopAfterSalesOrderResponseDto> StoreCreateAfterSalesOrderAsync(CreateStoreAfterSalesOrderRequestDto input)
         {
-            // Always returns an empty response; input is not read.
             CreateShopAfterSalesOrderResponseDto response = new CreateShopAfterSalesOrderResponseDto();
-
+            // The caller's own order, bought at a store, goes on to the shop's after-sales.
+            Orders order = await _ordersRepository.FindAsync(x => x.Id == input.OrderId).ConfigureAwait(false);
+            if (order == null || order.UserId != CurrentUser.Id)
+            {
+                throw new DataNotExistsErrorException(nameof(order));
+            }
+            StoreOrders storeOrder = await _storeOrdersRepository.FindAsync(x => x.OrderId == order.TotalOrderId).ConfigureAwait(false);
+            if (storeOrder == null || await _storesRepository.FindAsync(x => x.Id == storeOrder.StoreId).ConfigureAwait(false) == null)
+            {
+                throw new DataNotExistsErrorException(nameof(storeOrder));
+            }
+            response = await _shopAfterSalesOrdersAppService.CreateAfterSalesOrderAsync(new CreateShopAfterSalesOrderRequestDto()
+            {
+                OrderId = input.OrderId,
+                ShopOrderGoodsId = input.ShopOrderGoodsId,
+                RefundAmount = input.RefundAmount,
+                Reason = input.Reason,
+            }).ConfigureAwait(false);
             return response;
         }
         /// <summary>
@@ -108,7 +125,7 @@ namespace QuaviNia.XTime.Store.Store
                 Logger.LogInformation("门店退款结果回调开始校验数据,validRequestDto:{ValidRequestDto}", JsonHelper.SerializeObject(validRequestDto));
                 // The whole posted form, serialized as JSON, is checked against the certificate
                 // file named in the channel config; only a passing result is used further.
-                ResponseData<RefundNotifyValidResponseDto> validResponseData = RealTimeIndependentRefundNotify.ValidData(validRequestDto);
+                QuaviNia.BaoFu.Common.ResponseData<RefundNotifyValidResponseDto> validResponseData = RealTimeIndependentRefundNotify.ValidData(validRequestDto);
 
                 if (!validResponseData.Success)
                 {
@@ -124,7 +141,9 @@ namespace QuaviNia.XTime.Store.Store
                 // property names.
                 JsonHelper.CopyProperties(validResponseData.Result, afterSaleOrderPaySplitRefundCallBackRequestDto);
                 Logger.LogInformation("门店退款结果回调开始请求订单回调方法");
-
+                await _shopAfterSalesOrdersAppService.AfterSaleOrderPaySplitRefundCallBackAsync(afterSaleOrderPaySplitRefundCallBackRequestDto).ConfigureAwait(false);
+                // The provider stops resending the notice once it reads OK.
+                await _httpContextAccessor.HttpContext.Response.WriteAsync("OK").ConfigureAwait(false);
                 return;
             }
             catch (Exception e)

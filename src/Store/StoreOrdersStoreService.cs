@@ -1,17 +1,11 @@
 using QuaviNia.XTime.Site.Exceptions;
 using QuaviNia.XTime.Site.Site;
-using QuaviNia.XTime.Site.Site.Dto;
 using QuaviNia.XTime.Shop.Extensions;
 using QuaviNia.XTime.Shop.Order.Dto.Admin;
 using QuaviNia.XTime.Store.Exceptions;
-using QuaviNia.XTime.Store.Extensions;
-using QuaviNia.XTime.Store.Goods;
-using QuaviNia.XTime.Store.Goods.Dto;
 using QuaviNia.XTime.Store.Order;
 using QuaviNia.XTime.Store.Supplier;
 using QuaviNia.XTime.Store.User;
-using QuaviNia.XTime.Store.User.Dto;
-using QuaviNia.XTime.Store.Utils;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
@@ -22,11 +16,6 @@ using Volo.Abp.Data;
 using Volo.Abp.MultiTenancy;
 using Volo.Abp.Uow;
 using Volo.Abp.Users;
-using static QuaviNia.XTime.Common.WechatCommon;
-using static QuaviNia.XTime.Site.WechatCommon;
-using static QuaviNia.XTime.Store.WechatCommon;
-using QuaviNia.XTime.Site.Dto;
-using QuaviNia.XTime.Site.Site.CustomDto;
 using QuaviNia.XTime.Shop.Order;
 using QuaviNia.XTime.Shop.Goods;
 using QuaviNia.XTime.Company.UserCenter;
@@ -54,7 +43,7 @@ public class StoreOrdersStoreService : ApplicationService, IStoreOrdersStoreServ
     private readonly ISupplierRepository _supplierRepository;
     private readonly ITotalOrdersRepository _totalOrdersRepository;
     private readonly IOrderLogisticsRepository _orderLogisticsRepository;
-    private readonly QuaviNia.XTime.Store.Marketing.IMarketingRepository _marketingRepository;
+    private readonly QuaviNia.XTime.Shop.Marketing.IMarketingRepository _marketingRepository;
     private readonly IAfterSalesOrdersRepository _afterSalesOrdersRepository;
     private readonly IEquityCardDistributionUserRelationshipRepository _relationshipRepository;
     private readonly Shop.Order.IShopOrdersAdminAppService _shopOrdersAdminAppService;
@@ -75,7 +64,7 @@ public class StoreOrdersStoreService : ApplicationService, IStoreOrdersStoreServ
         ISupplierRepository supplierRepository,
         ITotalOrdersRepository totalOrdersRepository,
         IOrderLogisticsRepository orderLogisticsRepository,
-        QuaviNia.XTime.Store.Marketing.IMarketingRepository marketingRepository,
+        QuaviNia.XTime.Shop.Marketing.IMarketingRepository marketingRepository,
         IAfterSalesOrdersRepository afterSalesOrdersRepository,
         IEquityCardDistributionUserRelationshipRepository relationshipRepository,
         IDataFilter dataFilter,
@@ -111,6 +100,10 @@ public class StoreOrdersStoreService : ApplicationService, IStoreOrdersStoreServ
         // The caller's store comes from their store-user row. The store's site and channel then
         // decide which personal filters apply further down.
         var storeUser = (await _storeUsersRepository.GetQueryableAsync().ConfigureAwait(false)).FirstOrDefault(x => x.UserId == CurrentUser.GetId());
+        if (storeUser == null)
+        {
+            throw new UserNotInTheStoreErrorException(nameof(storeUser));
+        }
 
         var store = await _storesRepository.GetAsync(x => x.Id == storeUser.StoreId).ConfigureAwait(false);
         var site = await _sitesRepository.GetAsync(x => x.Id == store.SiteId).ConfigureAwait(false);
@@ -148,7 +141,7 @@ public class StoreOrdersStoreService : ApplicationService, IStoreOrdersStoreServ
                                 on order.Id equals relationship.OrderId into allRelationships
                             from allRelationship in allRelationships.DefaultIfEmpty()
                             join storeOrder in queryStoreOrders
-                                on order.Id equals storeOrder.OrderId into allStoreOrders
+                                on order.TotalOrderId equals storeOrder.OrderId into allStoreOrders
                             from allStoreOrder in allStoreOrders.DefaultIfEmpty()
                             select new
                             {

@@ -100,6 +100,11 @@ namespace Volo.Abp.EntityFrameworkCore
             foreach (var entry in ChangeTracker.Entries().ToList())
             {
                 var entity = entry.Entity;
+                // Extra properties mapped to their own columns (ABP's MapEfCoreProperty: a string
+                // shadow property of the same name) are written to those columns too.
+                if (entry.State is EntityState.Added or EntityState.Modified && entity is IHasExtraProperties extra)
+                    foreach (var column in entry.Metadata.GetProperties().Where(p => p.IsShadowProperty() && p.ClrType == typeof(string) && extra.ExtraProperties.ContainsKey(p.Name)))
+                        entry.Property(column.Name).CurrentValue = extra.ExtraProperties[column.Name]?.ToString();
                 switch (entry.State)
                 {
                     case EntityState.Added:

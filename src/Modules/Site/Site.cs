@@ -60,3 +60,12 @@ public interface ISitesRepository : Volo.Abp.Domain.Repositories.IRepository<Sit
 
 /// <summary>The channels.</summary>
 public interface IChannelsRepository : Volo.Abp.Domain.Repositories.IRepository<Channels, Guid> { }
+
+/// <summary>Kinds of channel.</summary>
+public enum ChannelType
+{
+    /// <summary>The site sells to consumers itself.</summary>
+    B2C = 0,
+    /// <summary>Suppliers sell to consumers through the site's stores.</summary>
+    B2B2C = 1
+}

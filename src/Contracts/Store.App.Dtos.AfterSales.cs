@@ -1,0 +1,17 @@
+namespace QuaviNia.XTime.Store.Store.App.Dtos;
+
+/// <summary>A buyer's after-sale request over one goods line of an order bought at a store.</summary>
+public class CreateStoreAfterSalesOrderRequestDto
+{
+    public Guid OrderId { get; set; }
+    public Guid ShopOrderGoodsId { get; set; }
+    public decimal RefundAmount { get; set; }
+    public string Reason { get; set; }
+}
+
+/// <summary>The Config of a store's payment channel (JSON), as far as the refund notice reads it.</summary>
+public class StorePaymentChannelsConfigDto
+{
+    /// <summary>The provider's certificate file that checks its notices.</summary>
+    public string CerFileName { get; set; }
+}
