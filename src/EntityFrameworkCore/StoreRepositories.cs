@@ -63,3 +63,14 @@ public class StorePaymentChannelsRepository(XTimeDbContext dbContext, IServicePr
 /// <summary>The channel tags.</summary>
 public class ChannelTagsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
     : EfCoreRepository<XTimeDbContext, QuaviNia.XTime.Store.Common.ChannelTags>(dbContext, serviceProvider), QuaviNia.XTime.Store.Common.IChannelTagsRepository;
+/// <summary>The stores' goods links.</summary>
+public class StoreGoodsRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, QuaviNia.XTime.Store.Store.Goods>(dbContext, serviceProvider), IStoreGoodsRepository;
+
+/// <summary>The stores' orders.</summary>
+public class StoreOrdersRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, StoreOrders, Guid>(dbContext, serviceProvider), IStoreOrdersRepository;
+
+/// <summary>The suppliers.</summary>
+public class SupplierRepository(XTimeDbContext dbContext, IServiceProvider serviceProvider)
+    : EfCoreRepository<XTimeDbContext, QuaviNia.XTime.Store.Supplier.Supplier, Guid>(dbContext, serviceProvider), QuaviNia.XTime.Store.Supplier.ISupplierRepository;

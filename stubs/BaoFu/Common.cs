@@ -12,4 +12,8 @@ public class ResponseData<T>
     public string ErrorMsg { get; set; }
 
     public T Result { get; set; }
+
+    public static ResponseData<T> Ok(T result) => new() { Success = true, Result = result };
+
+    public static ResponseData<T> Fail(string code, string message) => new() { ErrorCode = code, ErrorMsg = message };
 }

@@ -69,3 +69,52 @@ public class CategoriesAdminAppService(IRepository<Categories, Guid> repository)
     private async Task<Categories> FindAsync(Guid id)
         => await repository.FindAsync(id).ConfigureAwait(false) ?? throw new DataNotExistsErrorException("Categories");
 }
+
+/// <summary>
+/// A site, as far as the Store module uses it. WholesalerAttributionType: 1 wholesale orders
+/// belong to the cashier, 2 to the referee inviter, other values to neither.
+/// </summary>
+public class Sites : AggregateRoot<Guid>
+{
+    public virtual string Code { get; set; }
+    public virtual int WholesalerAttributionType { get; set; }
+
+    protected Sites() { }
+
+    public Sites(Guid id, string code, int wholesalerAttributionType = 0) : base(id)
+    {
+        Code = code;
+        WholesalerAttributionType = wholesalerAttributionType;
+    }
+}
+
+/// <summary>A sales channel of a site, as far as the Store module uses it.</summary>
+public class Channels : AggregateRoot<Guid>
+{
+    public virtual string Code { get; set; }
+    /// <summary>Kind of channel (a ChannelType value).</summary>
+    public virtual int Type { get; set; }
+
+    protected Channels() { }
+
+    public Channels(Guid id, string code, int type = 0) : base(id)
+    {
+        Code = code;
+        Type = type;
+    }
+}
+
+/// <summary>The sites.</summary>
+public interface ISitesRepository : Volo.Abp.Domain.Repositories.IRepository<Sites, Guid> { }
+
+/// <summary>The channels.</summary>
+public interface IChannelsRepository : Volo.Abp.Domain.Repositories.IRepository<Channels, Guid> { }
+
+/// <summary>Kinds of channel.</summary>
+public enum ChannelType
+{
+    /// <summary>The site sells to consumers itself.</summary>
+    B2C = 0,
+    /// <summary>Suppliers sell to consumers through the site's stores.</summary>
+    B2B2C = 1
+}
