@@ -13,11 +13,11 @@ namespace QuaviNia.XTime.Store.Tests;
 /// <summary>Appointments over HTTP: SKUs (admin, public), orders (customer, store), attributes, SKU-category links.</summary>
 public class AppointmentTests(HostFixture host) : IClassFixture<HostFixture>
 {
-    private const string Admin = "/api/app/appointment-sk-us-admin";
-    private const string Public = "/api/app/appointment-sk-us-public";
+    private const string Admin = "/api/app/appointment-skus-admin";
+    private const string Public = "/api/app/appointment-skus-public";
     private const string Orders = "/api/app/appointment-orders";
     private const string OrdersStore = "/api/app/appointment-orders-store";
-    private const string Links = "/api/app/appointment-sku-categories";
+    private const string Links = "/api/app/appointment-skucategories";
 
     /// <summary>A channel with one store, its staff user, attribute categories, attributes and a site category.</summary>
     private record World(Guid Channel, Guid Store, Guid Staff, Guid Spec, Guid Base, Guid A60, Guid A90, Guid Vip, Guid SiteCategory);

@@ -44,3 +44,14 @@ public class ProfileTests(HostFixture host) : IClassFixture<HostFixture>
         });
     }
 }
+
+/// <summary>The conventional API's input validation, as ABP answers it.</summary>
+public class ValidationTests(HostFixture host) : IClassFixture<HostFixture>
+{
+    [Fact]
+    public async Task UnboundInputAnswers400()
+    {
+        var response = await host.Client(Guid.NewGuid()).PutAsJsonAsync("/api/app/categories-admin", new { storeId = "not-a-guid" });
+        Assert.Equal(System.Net.HttpStatusCode.BadRequest, response.StatusCode);
+    }
+}

@@ -71,7 +71,7 @@ namespace Volo.Abp.AspNetCore.Mvc
                 o.Conventions.Add(new ConventionalRouteConvention());
                 o.Filters.Add<AbpExceptionFilter>();
                 o.Filters.Add<UnitOfWorkFilter>();
-            });
+            }).AddJsonOptions(o => o.JsonSerializerOptions.Converters.Add(new StringToEnumConverterFactory()));
         }
 
         public override void PostConfigureServices(ServiceConfigurationContext context)
@@ -138,8 +138,7 @@ namespace Volo.Abp.AspNetCore.Mvc
                 var prefix = prefixes.FirstOrDefault(p => methodName.StartsWith(p));
                 if (prefix == null) continue;
                 verb = v;
-                actionName = prefix == "GetList" || prefix == "GetAll" ? methodName[3..] : methodName[prefix.Length..];
-                if (prefix == "GetList" && actionName == "List" && action.Parameters.All(p => p.ParameterName != "id")) actionName = "";
+                actionName = methodName[prefix.Length..];
                 break;
             }
 
@@ -205,14 +204,19 @@ namespace Volo.Abp.AspNetCore.Mvc
                    || (type.IsGenericType && typeof(System.Collections.IEnumerable).IsAssignableFrom(type) && type.GetGenericArguments().Length == 1 && IsSimple(type.GetGenericArguments()[0]));
         }
 
-        public static string Kebab(string name) => Regex.Replace(name, "(?<=[a-z0-9])([A-Z])|(?<=[A-Z])([A-Z][a-z])", "-$1$2").ToLowerInvariant();
+        // ABP's own kebab case (Volo.Abp.Core), so the routes are the ones ABP gives.
+        public static string Kebab(string name) => name.ToKebabCase();
     }
 
-    /// <summary>Each call is one unit of work: saved when the action returns, dropped when it throws.</summary>
+    /// <summary>Each call is one unit of work: saved when the action returns, dropped when it throws. Invalid input is refused first.</summary>
     public class UnitOfWorkFilter : IAsyncActionFilter
     {
         public async Task OnActionExecutionAsync(ActionExecutingContext context, ActionExecutionDelegate next)
         {
+            // ABP validates the input first: a value that does not bind answers 400.
+            if (!context.ModelState.IsValid)
+                throw new AbpValidationException("Your request is not valid: " + string.Join(" ", context.ModelState
+                    .Where(x => x.Value.Errors.Count > 0).Select(x => $"{x.Key}: {x.Value.Errors[0].ErrorMessage}")));
             var databases = context.HttpContext.RequestServices.GetServices<DbContext>().ToList();
             var transactions = new List<Microsoft.EntityFrameworkCore.Storage.IDbContextTransaction>();
             foreach (var db in databases) transactions.Add(await db.Database.BeginTransactionAsync());
@@ -254,6 +258,26 @@ namespace Volo.Abp.AspNetCore.Mvc
             context.Result = new ObjectResult(new { error = new { code = (exception as IHasErrorCode)?.Code, message, details = (exception as IHasErrorDetails)?.Details } }) { StatusCode = status };
             context.ExceptionHandled = true;
             return Task.CompletedTask;
+        }
+    }
+
+    /// <summary>As ABP's JSON setup: an enum reads from its name or number and is written as a number.</summary>
+    public class StringToEnumConverterFactory : System.Text.Json.Serialization.JsonConverterFactory
+    {
+        public override bool CanConvert(Type typeToConvert) => typeToConvert.IsEnum;
+
+        public override System.Text.Json.Serialization.JsonConverter CreateConverter(Type typeToConvert, System.Text.Json.JsonSerializerOptions options)
+            => (System.Text.Json.Serialization.JsonConverter)Activator.CreateInstance(typeof(StringToEnumConverter<>).MakeGenericType(typeToConvert));
+
+        private class StringToEnumConverter<T> : System.Text.Json.Serialization.JsonConverter<T> where T : struct, Enum
+        {
+            public override T Read(ref System.Text.Json.Utf8JsonReader reader, Type typeToConvert, System.Text.Json.JsonSerializerOptions options)
+                => reader.TokenType == System.Text.Json.JsonTokenType.String
+                    ? Enum.Parse<T>(reader.GetString()!, ignoreCase: true)
+                    : (T)Enum.ToObject(typeof(T), reader.GetInt64());
+
+            public override void Write(System.Text.Json.Utf8JsonWriter writer, T value, System.Text.Json.JsonSerializerOptions options)
+                => writer.WriteNumberValue(Convert.ToInt64(value));
         }
     }
 
