@@ -243,6 +243,9 @@ namespace Volo.Abp.AspNetCore.Mvc
         public Task OnExceptionAsync(ExceptionContext context)
         {
             var exception = context.Exception;
+            // EF Core wraps what a query parameter throws (CurrentUser.GetId(), a rule) in its own error.
+            if (exception is InvalidOperationException { InnerException: AbpAuthorizationException or IBusinessException } wrapped)
+                exception = wrapped.InnerException;
             var status = exception switch
             {
                 AbpAuthorizationException => context.HttpContext.User.Identity?.IsAuthenticated == true ? 403 : 401,
