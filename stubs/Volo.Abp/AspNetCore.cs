@@ -148,13 +148,9 @@ namespace Volo.Abp.AspNetCore.Mvc
             // A composite key gives one route part per key member.
             else if (id != null) foreach (var p in id.ParameterType.GetProperties()) template += "/{" + char.ToLowerInvariant(p.Name[0]) + p.Name[1..] + "}";
             if (actionName.Length > 0) template += "/" + Kebab(actionName);
-            // An explicit verb attribute on the method (with its route, if it names one) wins.
+            // An explicit verb attribute on the method wins (its route, if it names one, is kept below).
             var explicitVerb = action.Attributes.OfType<Microsoft.AspNetCore.Mvc.Routing.HttpMethodAttribute>().FirstOrDefault();
-            if (explicitVerb != null)
-            {
-                verb = explicitVerb.HttpMethods.First();
-                if (explicitVerb.Template != null) template = explicitVerb.Template;
-            }
+            if (explicitVerb != null) verb = explicitVerb.HttpMethods.First();
 
             // ABP keeps a route given explicitly ([Route], [HttpPost("...")]); its {names} bind from the path.
             var explicitRoute = action.Selectors.FirstOrDefault(s => s.AttributeRouteModel?.Template != null)?.AttributeRouteModel.Template;

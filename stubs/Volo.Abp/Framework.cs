@@ -218,12 +218,9 @@ namespace Volo.Abp.Uow
     }
 
     /// <summary>The call's unit of work over the scope's databases.</summary>
-    public class UnitOfWork(IServiceProvider serviceProvider) : IUnitOfWork, IUnitOfWorkManager, IScopedDependency
+    public class UnitOfWork(IServiceProvider serviceProvider) : IUnitOfWork, IScopedDependency
     {
         public Guid Id { get; } = Guid.NewGuid();
-        public IUnitOfWork Current => this;
-        public IUnitOfWork Begin(AbpUnitOfWorkOptions options, bool requiresNew = false) => this;
-        public IUnitOfWork Begin(bool requiresNew = false, bool isTransactional = false, System.Data.IsolationLevel? isolationLevel = null, int? timeout = null) => this;
 
         public async Task SaveChangesAsync(CancellationToken cancellationToken = default)
         {
@@ -378,9 +375,9 @@ namespace Volo.Abp.Application
             context.Services.AddHttpContextAccessor();
             context.Services.AddDistributedMemoryCache();
             context.Services.AddTransient(typeof(IDistributedCache<>), typeof(DistributedCache<>));
-            context.Services.AddScoped<IUnitOfWorkManager>(sp => sp.GetRequiredService<UnitOfWork>());
             context.Services.AddScoped<IUnitOfWork>(sp => sp.GetRequiredService<UnitOfWork>());
             context.Services.AddScoped<UnitOfWorkManager>();
+            context.Services.AddScoped<IUnitOfWorkManager>(sp => sp.GetRequiredService<UnitOfWorkManager>());
         }
     }
 }
