@@ -6,7 +6,6 @@ using QuaviNia.XTime.Store.Appointment;
 using QuaviNia.XTime.Store.Enum.Appointment;
 using QuaviNia.XTime.Store.Store;
 using Volo.Abp.Domain.Repositories;
-using SiteCategories = QuaviNia.XTime.Site.Site.Categories;
 
 namespace QuaviNia.XTime.Store.Tests;
 
@@ -19,27 +18,30 @@ public class AppointmentTests(HostFixture host) : IClassFixture<HostFixture>
     private const string OrdersStore = "/api/app/appointment-orders-store";
     private const string Links = "/api/app/appointment-skucategories";
 
-    /// <summary>A channel with one store, its staff user, attribute categories, attributes and a site category.</summary>
+    /// <summary>A store applied for through the jobs and passed, its staff user, a site category with contents made by the staff, and the channel's attribute categories and attributes.</summary>
     private record World(Guid Channel, Guid Store, Guid Staff, Guid Spec, Guid Base, Guid A60, Guid A90, Guid Vip, Guid SiteCategory);
 
     private static void Set(object target, string name, object value) => target.GetType().GetProperty(name)!.SetValue(target, value);
 
+    private static async Task<Guid> CreatedIdAsync(HttpResponseMessage response)
+    {
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        return Id(await response.Content.ReadFromJsonAsync<JsonElement>());
+    }
+
     private async Task<World> SeedAsync()
     {
-        var w = new World(Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
+        Guid channel = Guid.NewGuid(), staff = Guid.NewGuid();
+        var store = await CreatedIdAsync(await host.Client(staff).PostAsJsonAsync("/api/app/stores-store", new { channelId = channel, code = "S1", name = "Lotus Spa", address = "1 Garden Rd" }));
+        Assert.Equal(HttpStatusCode.OK, (await host.Client(Guid.NewGuid()).PostAsJsonAsync($"/api/app/store-users-admin/{staff}/review", new { storeId = store, status = 1 })).StatusCode);
+        var category = await CreatedIdAsync(await host.Client(staff).PostAsJsonAsync("/api/app/categories-store", new { channelId = channel, title = "Massage", sort = 1, contents = "relax,oil" }));
+        var w = new World(channel, store, staff, Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), category);
         await host.InScopeAsync(async sp =>
         {
-            var store = new Stores(w.Store, w.Channel, "S1", "Lotus Spa");
-            Set(store, nameof(Stores.Address), "1 Garden Rd");
-            Set(store, nameof(Stores.MainImages), "a.jpg|b.jpg");
-            Set(store, nameof(Stores.LicenseImages), "l.jpg");
-            await sp.GetRequiredService<IStoresRepository>().InsertAsync(store, autoSave: true);
-            var info = new StoreInfos(Guid.NewGuid(), null, w.Store);
+            var infos = sp.GetRequiredService<IStoreInfosRepository>();
+            var info = await infos.FirstOrDefaultAsync(x => x.StoreId == w.Store);
             Set(info, nameof(StoreInfos.ResidualTimes), 5);
-            await sp.GetRequiredService<IStoreInfosRepository>().InsertAsync(info, autoSave: true);
-            var staff = new Users(Guid.NewGuid(), w.Staff, w.Store, "Ann", "1", "555", default, DateTime.Now);
-            Set(staff, nameof(Users.ChannelId), w.Channel);
-            await sp.GetRequiredService<IStoreUsersRepository>().InsertAsync(staff, autoSave: true);
+            await infos.UpdateAsync(info, autoSave: true);
             var categories = sp.GetRequiredService<IAppointmentCategoriesRepository>();
             await categories.InsertAsync(new AppointmentCategories(w.Spec, w.Channel, "Duration", AppointmentCategoriesType.Spec, 1, 2), autoSave: true);
             await categories.InsertAsync(new AppointmentCategories(w.Base, w.Channel, "Room", AppointmentCategoriesType.BaseAttribute, 1, 1), autoSave: true);
@@ -47,8 +49,6 @@ public class AppointmentTests(HostFixture host) : IClassFixture<HostFixture>
             await attributes.InsertAsync(new AppointmentAttributes(w.A60, w.Channel, w.Spec, "60", "60 minutes", 2), autoSave: true);
             await attributes.InsertAsync(new AppointmentAttributes(w.A90, w.Channel, w.Spec, "90", "90 minutes", 1), autoSave: true);
             await attributes.InsertAsync(new AppointmentAttributes(w.Vip, w.Channel, w.Base, "VIP", "VIP room", 1), autoSave: true);
-            var site = new SiteCategories(w.SiteCategory, w.Channel, "Massage", 1) { Contents = "relax,oil" };
-            await sp.GetRequiredService<IRepository<SiteCategories, Guid>>().InsertAsync(site, autoSave: true);
         });
         return w;
     }
@@ -214,7 +214,7 @@ public class AppointmentTests(HostFixture host) : IClassFixture<HostFixture>
         var (sku60, _) = await SkusAsync(w);
         var dto = await GetJson(host.Client(), $"{Public}/{sku60}");
         Assert.Equal("Lotus Spa", dto.GetProperty("store").GetProperty("name").GetString());
-        Assert.Equal(2, dto.GetProperty("store").GetProperty("mainImages").GetArrayLength());
+        Assert.Equal(new[] { "" }, dto.GetProperty("store").GetProperty("mainImages").EnumerateArray().Select(x => x.GetString()));
         Assert.Equal("0", dto.GetProperty("skuInfos").GetProperty("durationMinutes").GetString());
         var duration = dto.GetProperty("attributes")[0];
         Assert.Equal(w.A60, Id(duration.GetProperty("attributes")[0]));

@@ -24,21 +24,21 @@ public class StoreOrdersTests(HostFixture host) : IClassFixture<HostFixture>
 
     private record SeededOrder(Guid OrderId, Guid LineId, Guid CustomerId);
 
+    /// <summary>A store applied for on a seeded site's channel and passed, through the jobs, with a BaoFu payment channel.</summary>
     private async Task<Seeded> SeedStoreAsync()
     {
-        var seeded = new Seeded(Guid.NewGuid(), Guid.NewGuid());
+        var staff = Guid.NewGuid();
+        var channel = Guid.NewGuid();
         await host.InScopeAsync(async sp =>
         {
-            var site = await sp.GetRequiredService<ISitesRepository>().InsertAsync(new Sites(Guid.NewGuid(), "site" + seeded.StoreId.ToString("N")[..6]), true);
-            var channel = await sp.GetRequiredService<IChannelsRepository>().InsertAsync(new Channels(Guid.NewGuid(), "ch" + seeded.StoreId.ToString("N")[..6]), true);
-            var store = new Stores(seeded.StoreId, channel.Id, "S", "Store");
-            typeof(Stores).GetProperty(nameof(Stores.SiteId))!.SetValue(store, site.Id);
-            await sp.GetRequiredService<IStoresRepository>().InsertAsync(store, true);
-            await sp.GetRequiredService<IStoreUsersRepository>().InsertAsync(
-                new Users(Guid.NewGuid(), seeded.StaffId, seeded.StoreId, "Ann", "1", "1", Enum.Store.UserStatus.Pass, DateTime.Now), true);
-            await sp.GetRequiredService<IStorePaymentChannelsRepository>().InsertAsync(
-                new PaymentChannels(Guid.NewGuid(), seeded.StoreId, Guid.Empty, Guid.Empty, "BaoFu", "BaoFuPay", null, null, "{\"CerFileName\":\"bf.cer\"}", Enum.Store.PaymentChannelStatus.Effective, null), true);
+            var site = await sp.GetRequiredService<ISitesRepository>().InsertAsync(new Sites(Guid.NewGuid(), "site" + staff.ToString("N")[..6]), true);
+            await sp.GetRequiredService<IChannelsRepository>().InsertAsync(new Channels(channel, "ch" + staff.ToString("N")[..6]) { SiteId = site.Id }, true);
         });
+        var applied = await host.Client(staff).PostAsJsonAsync("/api/app/stores-store", new { channelId = channel, code = "S", name = "Store" });
+        var seeded = new Seeded((await ReadAsync<System.Text.Json.JsonElement>(applied)).GetProperty("id").GetGuid(), staff);
+        Assert.Equal(HttpStatusCode.OK, (await host.Client(Guid.NewGuid()).PostAsJsonAsync($"/api/app/store-users-admin/{staff}/review", new { storeId = seeded.StoreId, status = 1 })).StatusCode);
+        await host.InScopeAsync(sp => sp.GetRequiredService<IStorePaymentChannelsRepository>().InsertAsync(
+            new PaymentChannels(Guid.NewGuid(), seeded.StoreId, Guid.Empty, Guid.Empty, "BaoFu", "BaoFuPay", null, null, "{\"CerFileName\":\"bf.cer\"}", Enum.Store.PaymentChannelStatus.Effective, null), true));
         return seeded;
     }
 

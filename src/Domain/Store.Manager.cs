@@ -8,10 +8,10 @@ namespace QuaviNia.XTime.Store.Store.Manager;
 /// <summary>
 /// Makes and changes stores; the callers save them.
 /// </summary>
-public class StoresManager : DomainService
+public class StoresManager(QuaviNia.XTime.Site.Site.IChannelsRepository channelsRepository) : DomainService
 {
-    /// <summary>A new store with the given fields (not saved).</summary>
-    public virtual Task<Stores> CreateAsync(Guid channelId, string code, string name, string epithet, string logo, string thumb, string image,
+    /// <summary>A new store with the given fields (not saved), on its channel's site.</summary>
+    public virtual async Task<Stores> CreateAsync(Guid channelId, string code, string name, string epithet, string logo, string thumb, string image,
         string phone, string email, Guid? provinceId, Guid? cityId, Guid? countyId, decimal longitude, decimal latitude, string synopsis,
         StoreStatus status, string businessHours, string address, int principalType, PrincipalCertStatus principalCertStatus,
         string principalName, string principalPhone, string principalCertName, string seoTitle, string seoKeywords, string seoDescription,
@@ -19,11 +19,12 @@ public class StoresManager : DomainService
         int virtualFavoriteCount, decimal minPrice, decimal maxPrice, int carryingCapacity, int sort)
     {
         var store = new Stores(GuidGenerator.Create(), channelId, code, name);
+        store.SiteId = (await channelsRepository.FindAsync(channelId).ConfigureAwait(false))?.SiteId ?? Guid.Empty;
         Set(store, code, name, epithet, logo, thumb, image, phone, email, provinceId, cityId, countyId, longitude, latitude, synopsis,
             status, businessHours, address, principalType, principalCertStatus, principalName, principalPhone, principalCertName,
             seoTitle, seoKeywords, seoDescription, establishmentTime, advantage, isTop, isHot, score, virtualViewCount, virtualShareCount,
             virtualFavoriteCount, minPrice, maxPrice, carryingCapacity, sort);
-        return Task.FromResult(store);
+        return store;
     }
 
     /// <summary>The store with the given fields (not saved); the channel and counters stay.</summary>
@@ -140,12 +141,13 @@ public class StoreInfosManager : DomainService
 /// <summary>
 /// Links users to stores and reviews the links; the links are saved here.
 /// </summary>
-public class StoreUsersManager(IStoreUsersRepository storeUsersRepository) : DomainService
+public class StoreUsersManager(IStoreUsersRepository storeUsersRepository, IStoresRepository storesRepository) : DomainService
 {
-    /// <summary>Links the user to the store with the given status, and saves the link.</summary>
+    /// <summary>Links the user to the store (in the store's channel) with the given status, and saves the link.</summary>
     public virtual async Task<Users> CreateAsync(Guid userId, Guid storeId, string staffName, string staffNo, string staffPhone, UserStatus status)
     {
         var user = new Users(GuidGenerator.Create(), userId, storeId, staffName, staffNo, staffPhone, status, Clock.Now);
+        user.ChannelId = (await storesRepository.GetAsync(storeId).ConfigureAwait(false)).ChannelId;
         return await storeUsersRepository.InsertAsync(user, autoSave: true).ConfigureAwait(false);
     }
 

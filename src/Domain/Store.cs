@@ -74,6 +74,7 @@ public class Stores : AggregateRoot<Guid>, IMultiTenant
         ChannelId = channelId;
         Code = code;
         Name = name;
+        MainImages = LicenseImages = string.Empty;
     }
 
     public virtual void SetImage(string image) => Image = image;

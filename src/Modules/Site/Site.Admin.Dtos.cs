@@ -10,6 +10,8 @@ public class CategoriesDto : EntityDto<Guid>
     public Guid ChannelId { get; set; }
     public string Title { get; set; }
     public int Sort { get; set; }
+    /// <summary>Short texts of the category, joined by ','.</summary>
+    public string Contents { get; set; }
 }
 
 /// <summary>
@@ -20,6 +22,8 @@ public class CategoriesCreateDto
     public Guid ChannelId { get; set; }
     public string Title { get; set; }
     public int Sort { get; set; }
+    /// <summary>Short texts of the category, joined by ','.</summary>
+    public string Contents { get; set; }
 }
 
 /// <summary>
@@ -37,6 +41,8 @@ public class CategoriesUpdateDto
     public Guid ChannelId { get; set; }
     public string Title { get; set; }
     public int Sort { get; set; }
+    /// <summary>Short texts of the category, joined by ','.</summary>
+    public string Contents { get; set; }
 }
 
 /// <summary>
@@ -47,4 +53,6 @@ public class CategoriesUpdateResponseDto : EntityDto<Guid>
     public Guid ChannelId { get; set; }
     public string Title { get; set; }
     public int Sort { get; set; }
+    /// <summary>Short texts of the category, joined by ','.</summary>
+    public string Contents { get; set; }
 }

@@ -40,12 +40,12 @@ public class CategoriesAdminAppService(IRepository<Categories, Guid> repository)
     public virtual async Task<CategoriesDto> GetAsync(Guid id)
     {
         var category = await FindAsync(id).ConfigureAwait(false);
-        return new CategoriesDto { Id = category.Id, ChannelId = category.ChannelId, Title = category.Title, Sort = category.Sort };
+        return new CategoriesDto { Id = category.Id, ChannelId = category.ChannelId, Title = category.Title, Sort = category.Sort, Contents = category.Contents };
     }
 
     public virtual async Task<CategoriesCreateResponseDto> InsertAsync(CategoriesCreateDto input)
     {
-        var category = new Categories(GuidGenerator.Create(), input.ChannelId, input.Title, input.Sort);
+        var category = new Categories(GuidGenerator.Create(), input.ChannelId, input.Title, input.Sort) { Contents = input.Contents };
         await repository.InsertAsync(category, autoSave: true).ConfigureAwait(false);
         return new CategoriesCreateResponseDto { Id = category.Id };
     }
@@ -56,8 +56,9 @@ public class CategoriesAdminAppService(IRepository<Categories, Guid> repository)
         category.ChannelId = input.ChannelId;
         category.Title = input.Title;
         category.Sort = input.Sort;
+        category.Contents = input.Contents;
         await repository.UpdateAsync(category, autoSave: true).ConfigureAwait(false);
-        return new CategoriesUpdateResponseDto { Id = category.Id, ChannelId = category.ChannelId, Title = category.Title, Sort = category.Sort };
+        return new CategoriesUpdateResponseDto { Id = category.Id, ChannelId = category.ChannelId, Title = category.Title, Sort = category.Sort, Contents = category.Contents };
     }
 
     public virtual async Task DeleteAsync(Guid id)
@@ -94,6 +95,8 @@ public class Channels : AggregateRoot<Guid>
     public virtual string Code { get; set; }
     /// <summary>Kind of channel (a ChannelType value).</summary>
     public virtual int Type { get; set; }
+    /// <summary>The site the channel sells on.</summary>
+    public virtual Guid SiteId { get; set; }
 
     protected Channels() { }
 
