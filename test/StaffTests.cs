@@ -150,6 +150,9 @@ public class StaffTests(HostFixture host) : IClassFixture<HostFixture>
         Assert.Equal(HttpStatusCode.BadRequest, (await client.GetAsync($"{Public}/{Guid.NewGuid()}")).StatusCode);
     }
 
+    /// <summary>The published highlight details, with nested values.</summary>
+    private const string PublishedDetails = "{\"Title\":\"Ten years\",\"Tags\":[\"a\",\"b\"],\"Intro\":{\"Text\":\"hi\"}}";
+
     /// <summary>
     /// A personage in the tenant, shown by a staff user of a store, with a home category, a
     /// speciality and a published and an unpublished detail row; and an unpublished personage.
@@ -171,7 +174,7 @@ public class StaffTests(HostFixture host) : IClassFixture<HostFixture>
             await sp.GetRequiredService<IPersonageSpecialitiesRepository>().InsertAsync(new PersonageSpecialities(Guid.NewGuid(), personage, special), autoSave: true);
             var details = sp.GetRequiredService<IPersonageTopDetailsRepository>();
             await details.InsertAsync(new PersonageTopDetails(Guid.NewGuid(), personage, false, "{\"Title\":\"Draft\"}"), autoSave: true);
-            await details.InsertAsync(new PersonageTopDetails(Guid.NewGuid(), personage, true, "{\"Title\":\"Ten years\"}"), autoSave: true);
+            await details.InsertAsync(new PersonageTopDetails(Guid.NewGuid(), personage, true, PublishedDetails), autoSave: true);
         });
         return (store, personage);
     }
@@ -204,7 +207,7 @@ public class StaffTests(HostFixture host) : IClassFixture<HostFixture>
         var page = await ReadAsync(await host.Client(null, tenant).GetAsync("/api/app/personages-public/special-column-page?Type=1"));
         var item = Assert.Single(page["items"]!.AsArray())!;
         Assert.Equal(personage, item["id"]!.GetValue<Guid>());
-        Assert.Equal("Ten years", item["details"]!["Title"]!.GetValue<string>());
+        Assert.Equal(PublishedDetails, item["details"]!.ToJsonString());
         Assert.Single(item["stores"]!.AsArray());
     }
 }

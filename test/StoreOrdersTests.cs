@@ -160,7 +160,8 @@ public class StoreOrdersTests(HostFixture host) : IClassFixture<HostFixture>
         var sent = await SeedOrderAsync(store, OrderStatus.Delivered);
         var client = host.Client(store.StaffId);
         var address = new UpdateOrderAddressRequestDto { ConsigneeName = "Zoe", ConsigneeDetail = "2 Road" };
-        Assert.Equal(HttpStatusCode.OK, (await client.PutAsJsonAsync($"{OrdersApi}/{order.OrderId}/order-address", address)).StatusCode);
+        var answer = await ReadAsync<OrderCreateUpdateResponseDto>(await client.PutAsJsonAsync($"{OrdersApi}/{order.OrderId}/order-address", address));
+        Assert.Equal((order.OrderId, "Paid"), (answer.OrderId, answer.OrderStatus));
         Assert.Equal("2 Road", (await GetOrderAsync(store, order.OrderId)).Address.DetailAddress);
         Assert.Equal(HttpStatusCode.BadRequest, (await client.PutAsJsonAsync($"{OrdersApi}/{sent.OrderId}/order-address", address)).StatusCode);
     }

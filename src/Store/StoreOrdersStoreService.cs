@@ -602,9 +602,7 @@ public class StoreOrdersStoreService : ApplicationService, IStoreOrdersStoreServ
             throw new UserNotInTheStoreErrorException(nameof(storeUser));
         }
 
-        // The shop service's result is not used here, so callers always get back an empty response
-        // object.
-        await _shopOrdersAdminAppService.UpdateOrderAddressAsync(id, input).ConfigureAwait(false);
+        response = await _shopOrdersAdminAppService.UpdateOrderAddressAsync(id, input).ConfigureAwait(false);
 
         return response;
     }

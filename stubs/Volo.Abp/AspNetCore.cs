@@ -174,7 +174,6 @@ namespace Volo.Abp.AspNetCore.Mvc
                 var type = Nullable.GetUnderlyingType(parameter.ParameterType) ?? parameter.ParameterType;
                 if (id == parameter)
                     parameter.BindingInfo = new BindingInfo { BindingSource = BindingSource.Path };
-                else if (id == parameter) continue; // a composite key binds from its route parts
                 else if (typeof(IFormFile).IsAssignableFrom(type) || HasFormFile(type))
                     parameter.BindingInfo = new BindingInfo { BindingSource = BindingSource.Form };
                 else if (IsSimple(type) || (verb is "GET" or "DELETE"))
@@ -251,7 +250,7 @@ namespace Volo.Abp.AspNetCore.Mvc
                 _ => 500
             };
             if (status == 500) logger.LogError(exception, "Unhandled error");
-            var message = exception is IUserFriendlyException or IBusinessException or AbpAuthorizationException or EntityNotFoundException or ArgumentException or IHasHttpStatusCode
+            var message = exception is IUserFriendlyException or IBusinessException or AbpAuthorizationException or EntityNotFoundException or ArgumentException or IHasHttpStatusCode or AbpValidationException
                 ? exception.Message
                 : "An internal error occurred during your request!";
             context.Result = new ObjectResult(new { error = new { code = (exception as IHasErrorCode)?.Code, message, details = (exception as IHasErrorDetails)?.Details } }) { StatusCode = status };
