@@ -92,11 +92,7 @@ public class AppointmentTests(HostFixture host) : IClassFixture<HostFixture>
         => new { skuId = sku, userName = "Mia", appointmentStartDateTime = start, appointmentEndDateTime = start.AddMinutes(minutes), appointmentPhone = "555-0101", config = new Dictionary<string, string> { ["oil"] = "lavender" } };
 
     private async Task<Guid> BookAsync(HttpClient customer, Guid sku, int daysAhead = 3)
-    {
-        var response = await customer.PostAsJsonAsync(Orders, Booking(sku, DateTime.Today.AddDays(daysAhead).AddHours(10)));
-        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        return Id(await response.Content.ReadFromJsonAsync<JsonElement>());
-    }
+        => await CreatedIdAsync(await customer.PostAsJsonAsync(Orders, Booking(sku, DateTime.Today.AddDays(daysAhead).AddHours(10))));
 
     // ---- Admin SKUs
 

@@ -19,9 +19,10 @@ namespace Sms
         {
             if (string.IsNullOrWhiteSpace(phone))
                 throw new ArgumentException("The phone number is required.", nameof(phone));
+            phone = phone.Trim();
             var code = RandomNumberGenerator.GetInt32(0, 1000000).ToString("D6");
-            await cache.SetAsync($"Mobile_Verification_Code_{phone.Trim()}", code).ConfigureAwait(false);
-            logger.LogInformation("SMS to {Phone}: your verification code is {Code}", phone.Trim(), code);
+            await cache.SetAsync($"Mobile_Verification_Code_{phone}", code).ConfigureAwait(false);
+            logger.LogInformation("SMS to {Phone}: your verification code is {Code}", phone, code);
             return NoContent();
         }
     }
