@@ -63,7 +63,7 @@ public class AppointmentTests(HostFixture host) : IClassFixture<HostFixture>
             storeId = w.Store,
             data = new object[]
             {
-                new { attributes = new[] { w.A60, w.Vip }, categories = new[] { w.SiteCategory }, title = "Foot 60", price = 88, marketPrice = 120, images = "f.jpg|g.jpg", sort = 5, status = 1, description = "An hour" },
+                new { attributes = new[] { w.A60, w.Vip }, categories = new[] { w.SiteCategory }, title = "Foot 60", price = 88, marketPrice = 120, images = "f.jpg|g.jpg", sort = 5, status = 1, description = "An hour", seoTitle = "Foot hour", seoDescription = "A full hour", seoKeywords = "foot,hour" },
                 new { attributes = new[] { w.A90 }, categories = Array.Empty<Guid>(), title = "Foot 90", price = 128, marketPrice = 160, images = "h.jpg", sort = 3, status = 1, description = "Ninety" },
             }
         });
@@ -100,9 +100,12 @@ public class AppointmentTests(HostFixture host) : IClassFixture<HostFixture>
     public async Task AdminInsertCreatesSkusWithCodesLinksAndInfo()
     {
         var w = await SeedAsync();
-        var (sku60, _) = await SkusAsync(w);
+        var (sku60, sku90) = await SkusAsync(w);
         var dto = await GetJson(Staff(w), $"{Admin}/{sku60}");
         Assert.Equal("An hour", dto.GetProperty("description").GetString());
+        Assert.Equal(new[] { "Foot hour", "A full hour", "foot,hour" }, new[] { "seoTitle", "seoDescription", "seoKeywords" }.Select(p => dto.GetProperty(p).GetString()));
+        var plain = await GetJson(Staff(w), $"{Admin}/{sku90}");
+        Assert.Equal(("Ninety", JsonValueKind.Null), (plain.GetProperty("description").GetString(), plain.GetProperty("seoTitle").ValueKind));
         Assert.Equal(w.Channel, dto.GetProperty("channelId").GetGuid());
         Assert.Equal(new[] { "Duration", "Room" }, dto.GetProperty("attributes").EnumerateArray().Select(x => x.GetProperty("name").GetString()));
         var links = await GetJson(Staff(w), $"{Links}/{sku60}/{w.SiteCategory}");

@@ -316,8 +316,8 @@ namespace QuaviNia.XTime.Store.Appointment
         }
 
         /// <summary>
-        /// GetAsync throws when the SKU or its store does not exist. A missing info row is allowed
-        /// and leaves the description and SEO fields unset.
+        /// GetAsync throws when the SKU or its store does not exist. The SEO fields come from the
+        /// SKU itself. A missing info row is allowed and leaves the description unset.
         /// </summary>
         public virtual async System.Threading.Tasks.Task<AppointmentSKUsDto> SelectAsync(Guid id)
         {
@@ -375,15 +375,15 @@ namespace QuaviNia.XTime.Store.Appointment
                 TimeEnd = sku.TimeEnd,
                 TimeStart = sku.TimeStart,
                 Title = sku.Title,
-                IsOnce = store.IsOnce
+                IsOnce = store.IsOnce,
+                SEODescription = sku.SEODescription,
+                SEOKeywords = sku.SEOKeywords,
+                SEOTitle = sku.SEOTitle
             };
 
             if (skuInfo != null)
             {
                 dto.Description = skuInfo.Description;
-                dto.SEODescription = skuInfo.SEODescription;
-                dto.SEOKeywords = skuInfo.SEOKeywords;
-                dto.SEOTitle = skuInfo.SEOTitle;
             }
 
             // Each category in the response lists only the attributes of this SKU that fall under
