@@ -6,49 +6,8 @@ namespace QuaviNia.XTime.Store.Store.Store.Dtos;
 /// <summary>
 /// The caller's store with its categories (store side).
 /// </summary>
-public class StoresDto : EntityDto<Guid>
+public class StoresDto : StoresCreateResponseDto
 {
-    public Guid ChannelId { get; set; }
-    public string Code { get; set; }
-    public string Name { get; set; }
-    public string Epithet { get; set; }
-    public string Logo { get; set; }
-    public string Thumb { get; set; }
-    public string Image { get; set; }
-    public List<StorePhoneConfigDto> Phone { get; set; }
-    public List<StoreEmailConfigDto> Email { get; set; }
-    public Guid? ProvinceId { get; set; }
-    public Guid? CityId { get; set; }
-    public Guid? CountyId { get; set; }
-    public decimal Longitude { get; set; }
-    public decimal Latitude { get; set; }
-    public string Synopsis { get; set; }
-    public StoreStatus Status { get; set; }
-    public StoreBusinessHoursDto BusinessHours { get; set; }
-    public string Address { get; set; }
-    public int PrincipalType { get; set; }
-    public PrincipalCertStatus PrincipalCertStatus { get; set; }
-    public string PrincipalName { get; set; }
-    public string PrincipalPhone { get; set; }
-    public string PrincipalCertName { get; set; }
-    public string SEOTitle { get; set; }
-    public string SEOKeywords { get; set; }
-    public string SEODescription { get; set; }
-    public DateTime? EstablishmentTime { get; set; }
-    public string Advantage { get; set; }
-    public bool IsTop { get; set; }
-    public bool IsHot { get; set; }
-    public decimal Score { get; set; }
-    public int ViewCount { get; set; }
-    public int ShareCount { get; set; }
-    public int FavoriteCount { get; set; }
-    public int VirtualViewCount { get; set; }
-    public int VirtualShareCount { get; set; }
-    public int VirtualFavoriteCount { get; set; }
-    public decimal MinPrice { get; set; }
-    public decimal MaxPrice { get; set; }
-    public int CarryingCapacity { get; set; }
-    public int Sort { get; set; }
     /// <summary>The categories the store is listed under; unset when it has none.</summary>
     public List<StoresDtoCategory> Categories { get; set; }
 }
@@ -104,49 +63,8 @@ public class StoresCreateResponseDto : EntityDto<Guid>
 /// <summary>
 /// The store just changed (store side).
 /// </summary>
-public class StoresUpdateResponseDto : EntityDto<Guid>
+public class StoresUpdateResponseDto : StoresCreateResponseDto
 {
-    public Guid ChannelId { get; set; }
-    public string Code { get; set; }
-    public string Name { get; set; }
-    public string Epithet { get; set; }
-    public string Logo { get; set; }
-    public string Thumb { get; set; }
-    public string Image { get; set; }
-    public List<StorePhoneConfigDto> Phone { get; set; }
-    public List<StoreEmailConfigDto> Email { get; set; }
-    public Guid? ProvinceId { get; set; }
-    public Guid? CityId { get; set; }
-    public Guid? CountyId { get; set; }
-    public decimal Longitude { get; set; }
-    public decimal Latitude { get; set; }
-    public string Synopsis { get; set; }
-    public StoreStatus Status { get; set; }
-    public StoreBusinessHoursDto BusinessHours { get; set; }
-    public string Address { get; set; }
-    public int PrincipalType { get; set; }
-    public PrincipalCertStatus PrincipalCertStatus { get; set; }
-    public string PrincipalName { get; set; }
-    public string PrincipalPhone { get; set; }
-    public string PrincipalCertName { get; set; }
-    public string SEOTitle { get; set; }
-    public string SEOKeywords { get; set; }
-    public string SEODescription { get; set; }
-    public DateTime? EstablishmentTime { get; set; }
-    public string Advantage { get; set; }
-    public bool IsTop { get; set; }
-    public bool IsHot { get; set; }
-    public decimal Score { get; set; }
-    public int ViewCount { get; set; }
-    public int ShareCount { get; set; }
-    public int FavoriteCount { get; set; }
-    public int VirtualViewCount { get; set; }
-    public int VirtualShareCount { get; set; }
-    public int VirtualFavoriteCount { get; set; }
-    public decimal MinPrice { get; set; }
-    public decimal MaxPrice { get; set; }
-    public int CarryingCapacity { get; set; }
-    public int Sort { get; set; }
 }
 
 /// <summary>
