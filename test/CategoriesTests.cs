@@ -184,6 +184,9 @@ public class CategoriesTests(HostFixture host) : IClassFixture<HostFixture>
         var response = await client.PostAsJsonAsync("/api/app/store-categories-store", new { storeId = store, categories = new[] { second, third } });
 
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        var (_, otherUser) = await SeedStoreAsync();
+        response = await host.Client(otherUser).PostAsJsonAsync("/api/app/store-categories-store", new { storeId = store, categories = new[] { first } });
+        Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
         List<Guid> linked = null;
         await host.InScopeAsync(async sp =>
             linked = (await sp.GetRequiredService<IStoreCategoriesRepository>().GetListAsync(x => x.StoreId == store)).Select(x => x.CategoryId).ToList());

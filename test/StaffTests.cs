@@ -162,6 +162,7 @@ public class StaffTests(HostFixture host) : IClassFixture<HostFixture>
         var (store, _) = await StoreWithUserAsync(tenant);
         var (personage, staffUser, category, special) = (Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
         await AdminInsertAsync(host.Client(null, tenant), store, "Zhang Wei", userId: staffUser, personageId: personage);
+        await AdminInsertAsync(host.Client(null, tenant), store, "Zhang Wei (evenings)", personageId: personage);
         await SeedAsync(tenant, async sp =>
         {
             await sp.GetRequiredService<IPersonagesRepository>().InsertAsync(new Personages(personage, "Zhang Wei", "13800000001", 1, FeatureOption.是), autoSave: true);
@@ -202,12 +203,14 @@ public class StaffTests(HostFixture host) : IClassFixture<HostFixture>
     public async Task SpecialColumnPageAddsThePublishedDetails()
     {
         var tenant = Guid.NewGuid();
-        var (_, personage) = await PersonageAsync(tenant);
+        var (store, personage) = await PersonageAsync(tenant);
 
         var page = await ReadAsync(await host.Client(null, tenant).GetAsync("/api/app/personages-public/special-column-page?Type=1"));
         var item = Assert.Single(page["items"]!.AsArray())!;
         Assert.Equal(personage, item["id"]!.GetValue<Guid>());
         Assert.Equal(PublishedDetails, item["details"]!.ToJsonString());
         Assert.Single(item["stores"]!.AsArray());
+        page = await ReadAsync(await host.Client(null, tenant).GetAsync($"/api/app/personages-public/special-column-page?StoreId={store}"));
+        Assert.Equal(personage, Assert.Single(page["items"]!.AsArray())!["id"]!.GetValue<Guid>()); // two staff records, one personage
     }
 }

@@ -269,6 +269,12 @@ public class StoreGoodsTests(HostFixture host) : IClassFixture<HostFixture>
         Assert.Equal(new[] { "100g" }, await Specs($"MarketingId={marketingId}"));
         Assert.Equal(new[] { "100g" }, await Specs("MarketingType=Flash"));
         Assert.Empty(await Specs("MarketingType=Limited"));
+        var wholeStore = new Marketing(Guid.NewGuid(), "Whole store", "ALL", ShopMarketingType.Limited, MarketingStatus.Ongoing,
+            ShopMarketingGoodsJoinType.Store, DateTime.Now.AddDays(-1), DateTime.Now.AddDays(1), "{}");
+        await SeedAsync(sp => sp.GetRequiredService<IMarketingRepository>().InsertAsync(wholeStore, true));
+        var limited = await Specs("MarketingType=Limited");
+        await SeedAsync(sp => sp.GetRequiredService<IMarketingRepository>().DeleteAsync(wholeStore, true)); // the class's other tests share the activities
+        Assert.Equal(2, limited.Count);
         Assert.Equal(new[] { "250g" }, await Specs($"CouponsId={specified}"));
         Assert.Equal(new[] { "100g" }, await Specs($"CouponsId={excluded}"));
         Assert.Empty(await Specs($"CategoryId={Guid.NewGuid()}"));
@@ -291,6 +297,8 @@ public class StoreGoodsTests(HostFixture host) : IClassFixture<HostFixture>
         });
         var page = await GetAsync<PagedResultDto<GoodSkuPageResponseDto>>(host.Client(), $"{PublicApi}/good-sku-page?{shop.Page}&MarketingId={marketingId}");
         Assert.Equal(0, Assert.Single(page.Items).MarketingInfo.Progress);
+        page = await GetAsync<PagedResultDto<GoodSkuPageResponseDto>>(host.Client(), $"{PublicApi}/good-sku-page?{shop.Page}");
+        Assert.Equal(0, page.Items.Single(x => x.ShopGoodsSkuInfo.Specifications == "100g").MarketingInfo.Progress);
     }
 
     [Fact]

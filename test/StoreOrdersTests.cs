@@ -84,12 +84,15 @@ public class StoreOrdersTests(HostFixture host) : IClassFixture<HostFixture>
         await SeedOrderAsync(store, OrderStatus.WaitPay, "Leo");
         await SeedOrderAsync(await SeedStoreAsync(), OrderStatus.Paid, "Other");
         await CreateAfterSaleAsync(paid);
+        await host.InScopeAsync(sp => sp.GetRequiredService<Company.UserCenter.IEquityCardDistributionUserRelationshipRepository>().InsertAsync(
+            new Company.UserCenter.EquityCardDistributionUserRelationship(Guid.NewGuid(), paid.OrderId, Guid.NewGuid(), paid.CustomerId, null), true)); // the pre-sale user is gone
         var client = host.Client(store.StaffId);
         var page = await client.GetFromJsonAsync<PagedResultDto<OrdersPageResponseDto>>($"{OrdersApi}/orders-page");
         Assert.Equal(new[] { "Leo", "Mia" }, page.Items.Select(x => x.NickName).OrderBy(x => x));
         var mia = page.Items.Single(x => x.NickName == "Mia");
         Assert.Equal("Mia", mia.Address.ConsigneeName);
         Assert.Equal(30, Assert.Single(mia.ShopOrderGoodsDtos).AfterSalesOrderInfo.RefundAmount);
+        Assert.Equal("Mia", mia.OrderUser.NickName);
         page = await client.GetFromJsonAsync<PagedResultDto<OrdersPageResponseDto>>($"{OrdersApi}/orders-page?MobileNumberOrNickName=Leo");
         Assert.Equal("Leo", Assert.Single(page.Items).NickName);
         page = await client.GetFromJsonAsync<PagedResultDto<OrdersPageResponseDto>>($"{OrdersApi}/orders-page?IsOrderAfterSales=true");

@@ -105,10 +105,10 @@ namespace QuaviNia.XTime.Store.Person
                 IQueryable<Stores> queryable2 = await _storesRepository.GetQueryableAsync();
                 queryable2 = from x in queryable2 where x.Id == input.StoreId.Value select x;
                 IQueryable<StaffInfos> queryable3 = await _staffInfosRepository.GetQueryableAsync();
-                queryable3 = from x in queryable3 where x.StoreId == input.StoreId.Value select x;
-                // A store filter keeps personages that have a staff record for that store, matched
-                // through StaffInfos.PersonageId.
-                queryable = from s in queryable join u in queryable3 on (Guid?)s.Id equals u.PersonageId where s.TenantId == CurrentTenant.Id && s.State == 0 select s;
+                queryable3 = from x in queryable3 where x.StoreId == input.StoreId.Value && x.State == 0 select x;
+                // A store filter keeps personages that have a live staff record for that store,
+                // matched through StaffInfos.PersonageId; several records list a personage once.
+                queryable = from s in queryable where queryable3.Any(u => u.PersonageId == (Guid?)s.Id) && s.TenantId == CurrentTenant.Id && s.State == 0 select s;
             }
 
             if (input.CategoryId.HasValue)
@@ -252,9 +252,9 @@ namespace QuaviNia.XTime.Store.Person
                 IQueryable<Stores> queryable2 = await _storesRepository.GetQueryableAsync();
                 queryable2 = from x in queryable2 where x.Id == input.StoreId.Value select x;
                 IQueryable<StaffInfos> queryable3 = await _staffInfosRepository.GetQueryableAsync();
-                queryable3 = from x in queryable3 where x.StoreId == input.StoreId.Value select x;
-                // A store filter keeps personages that have a staff record for that store.
-                queryable = from s in queryable join u in queryable3 on (Guid?)s.Id equals u.PersonageId where s.TenantId == CurrentTenant.Id && s.State == 0 select s;
+                queryable3 = from x in queryable3 where x.StoreId == input.StoreId.Value && x.State == 0 select x;
+                // A store filter keeps personages that have a live staff record for that store, once.
+                queryable = from s in queryable where queryable3.Any(u => u.PersonageId == (Guid?)s.Id) && s.TenantId == CurrentTenant.Id && s.State == 0 select s;
             }
 
             if (input.CategoryId.HasValue)

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using QuaviNia.XTime.Store.Store.Dtos;   
 using Volo.Abp.Content;
 using QuaviNia.XTime.Store.Store.Manager;
+using QuaviNia.XTime.Store.Exceptions;
 using Volo.Abp.Uow;
 using Microsoft.EntityFrameworkCore;
 
@@ -17,17 +18,26 @@ namespace QuaviNia.XTime.Store.Store
     {
         private readonly IStoreCategoriesRepository _storeCategoriesRepository;
         private readonly StoreCategoriesManager _storeCategoriesManager;
+        private readonly IStoreUsersRepository _storeUsersRepository;
 
         public StoreCategoriesStoreAppService(
-            IStoreCategoriesRepository storeCategoriesRepository, StoreCategoriesManager storeCategoriesManager)
+            IStoreCategoriesRepository storeCategoriesRepository, StoreCategoriesManager storeCategoriesManager, IStoreUsersRepository storeUsersRepository)
         {
             _storeCategoriesRepository = storeCategoriesRepository;
             _storeCategoriesManager = storeCategoriesManager;
+            _storeUsersRepository = storeUsersRepository;
         }
 
         [UnitOfWork]
         public async Task Insert(StoreCategoriesCreateDto input)
         {
+            // A store user sets only the categories of a store they belong to; the admin store
+            // jobs, whose callers are no store users, set them for the store they create or edit.
+            var storeUsers = await _storeUsersRepository.GetListAsync(x => x.UserId == CurrentUser.Id).ConfigureAwait(false);
+            if (storeUsers.Any() && !storeUsers.Any(x => x.StoreId == input.StoreId))
+            {
+                throw new UserNotInTheStoreErrorException(nameof(input.StoreId));
+            }
             var storeCategoryQueryable = await _storeCategoriesRepository.GetQueryableAsync().ConfigureAwait(false);
             var olds = storeCategoryQueryable.Where(x => x.StoreId == input.StoreId).AsNoTracking().ToList();
             await _storeCategoriesRepository.DeleteManyAsync(olds, true).ConfigureAwait(false);

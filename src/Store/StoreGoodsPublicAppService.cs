@@ -228,9 +228,9 @@ public class StoreGoodsPublicAppService(ILogger<StoreGoodsPublicAppService> logg
 
             }
 
-            // The SKU filter on the final line of this block is always applied when a type is
-            // given. If no running activity of that type exists, or if any of them is store-wide,
-            // the id list stays empty and the page is empty.
+            // When a type is given, the rows narrow to the SKUs listed by running activities of
+            // that type: none when no such activity runs, and every store SKU when one of them is
+            // store-wide.
             if (input.MarketingType.HasValue)
             {
                 var goodsIdList = new List<Guid>();
@@ -256,7 +256,7 @@ public class StoreGoodsPublicAppService(ILogger<StoreGoodsPublicAppService> logg
                     }
                 }
 
-                result = result.Where(x => goodsIdList.Contains(x.GoodsSku.Id)
+                result = result.WhereIf(!marketingIdBySKU.Any(x => x.GoodsJoinType == ShopMarketingGoodsJoinType.Store), x => goodsIdList.Contains(x.GoodsSku.Id)
                 );
             }
 

@@ -396,9 +396,9 @@ namespace QuaviNia.XTime.Store.Store
     .WhereIf(input.Status != null, x => x.goods.Status == (int?)input.Status)
     .WhereIf(input.IsRecommend != null, x => x.goods.IsRecommend == input.IsRecommend)
     .WhereIf(input.IsGift != null, x => x.goods.IsGift == input.IsGift);
-                // Paging is applied in the query before projection. Only the goods on the current
-                // page are enriched with SKUs below.
-                var items = query1.PageBy(pageable).Select(x => new GoodsPageResponseDto
+                // Newest goods first; paging is applied in the query before projection. Only the
+                // goods on the current page are enriched with SKUs below.
+                var items = query1.OrderByDescending(x => x.goods.CreationTime).PageBy(pageable).Select(x => new GoodsPageResponseDto
                 {
                     GoodsId = x.goods.Id,
                     Thumb = x.goods.Thumb,

@@ -359,37 +359,38 @@ public class StoreOrdersStoreService : ApplicationService, IStoreOrdersStoreServ
                     ordersPageResponse.FreightAmount = item.OrdersDb.FreightAmount;
 
                     // The referral relationship can name up to three users: the pre-sale user, the
-                    // ordering user and the rebate user. Each is filled only when its id is set.
+                    // ordering user and the rebate user. Each is filled only when its id is set; a
+                    // user that no longer exists leaves its fields null.
                     if (item.relationship != null)
                     {
                         if (item.relationship.BeforeSaleUserId != null)
                         {
                             var user1 = queryUsers.Where(x => x.Id == item.relationship.BeforeSaleUserId).FirstOrDefault();
-                            ordersPageResponse.BeforeSaleUser.UserName = user1.Name;
-                            ordersPageResponse.BeforeSaleUser.MobileNumber = user1.GetProperty<string>("MobileNumber");
-                            ordersPageResponse.BeforeSaleUser.NickName = user1.GetProperty<string>("NickName");
-                            ordersPageResponse.BeforeSaleUser.Avatar = user1.GetProperty<string>("Avatar");
-                            ordersPageResponse.BeforeSaleUser.RefereeInviterUserNumber = user1.GetProperty<string>("RefereeInviterUserNumber");
+                            ordersPageResponse.BeforeSaleUser.UserName = user1?.Name;
+                            ordersPageResponse.BeforeSaleUser.MobileNumber = user1?.GetProperty<string>("MobileNumber");
+                            ordersPageResponse.BeforeSaleUser.NickName = user1?.GetProperty<string>("NickName");
+                            ordersPageResponse.BeforeSaleUser.Avatar = user1?.GetProperty<string>("Avatar");
+                            ordersPageResponse.BeforeSaleUser.RefereeInviterUserNumber = user1?.GetProperty<string>("RefereeInviterUserNumber");
                         }
 
                         if (item.relationship.OrderUserId != null)
                         {
                             var user2 = queryUsers.Where(x => x.Id == item.relationship.OrderUserId).FirstOrDefault();
-                            ordersPageResponse.OrderUser.UserName = user2.Name;
-                            ordersPageResponse.OrderUser.MobileNumber = user2.GetProperty<string>("MobileNumber");
-                            ordersPageResponse.OrderUser.NickName = user2.GetProperty<string>("NickName");
-                            ordersPageResponse.OrderUser.Avatar = user2.GetProperty<string>("Avatar");
-                            ordersPageResponse.OrderUser.RefereeInviterUserNumber = user2.GetProperty<string>("RefereeInviterUserNumber");
+                            ordersPageResponse.OrderUser.UserName = user2?.Name;
+                            ordersPageResponse.OrderUser.MobileNumber = user2?.GetProperty<string>("MobileNumber");
+                            ordersPageResponse.OrderUser.NickName = user2?.GetProperty<string>("NickName");
+                            ordersPageResponse.OrderUser.Avatar = user2?.GetProperty<string>("Avatar");
+                            ordersPageResponse.OrderUser.RefereeInviterUserNumber = user2?.GetProperty<string>("RefereeInviterUserNumber");
                         }
 
                         if (item.relationship.RebateUserId != null)
                         {
                             var user3 = queryUsers.Where(x => x.Id == item.relationship.RebateUserId).FirstOrDefault();
-                            ordersPageResponse.RebateUser.UserName = user3.Name;
-                            ordersPageResponse.RebateUser.MobileNumber = user3.GetProperty<string>("MobileNumber");
-                            ordersPageResponse.RebateUser.NickName = user3.GetProperty<string>("NickName");
-                            ordersPageResponse.RebateUser.Avatar = user3.GetProperty<string>("Avatar");
-                            ordersPageResponse.RebateUser.RefereeInviterUserNumber = user3.GetProperty<string>("RefereeInviterUserNumber");
+                            ordersPageResponse.RebateUser.UserName = user3?.Name;
+                            ordersPageResponse.RebateUser.MobileNumber = user3?.GetProperty<string>("MobileNumber");
+                            ordersPageResponse.RebateUser.NickName = user3?.GetProperty<string>("NickName");
+                            ordersPageResponse.RebateUser.Avatar = user3?.GetProperty<string>("Avatar");
+                            ordersPageResponse.RebateUser.RefereeInviterUserNumber = user3?.GetProperty<string>("RefereeInviterUserNumber");
                         }
                     }
 

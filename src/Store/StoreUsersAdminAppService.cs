@@ -83,9 +83,9 @@ public class StoreUsersAdminAppService : ApplicationService, IStoreUsersAdminApp
 			response.Store = ObjectMapper.Map<Stores, StoreUsersStoreDto>(store);
 			return response;
 		}
-		catch (Exception)
+		catch (Exception ex) when (ex is not BusinessException)
 		{
-			throw new UserFriendlyException(nameof(GetCurrentUserAsync));
+			throw new UserFriendlyException(nameof(GetCurrentUserAsync), innerException: ex);
 		}
 	}
 

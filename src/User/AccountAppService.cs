@@ -117,7 +117,7 @@ namespace QuaviNia.XTime.Store.User
                 null,
                 null,
                 null,
-                input.Phone,
+                input.Phone.Trim(),
                 null,
                 null,
                 null,
@@ -139,7 +139,7 @@ namespace QuaviNia.XTime.Store.User
             var tempId = GuidGenerator.Create();
             string email = tempId.ToString() + "@abc.com";
             user = new IdentityUser(tempId, tempId.ToString(), email, CurrentTenant.Id);
-            user.SetPhoneNumber(input.Phone, true);
+            user.SetPhoneNumber(input.Phone.Trim(), true);
             user.SetProperty("UnionId", tempId.ToString());
 
             //给门店用户赋予门店用户的权限

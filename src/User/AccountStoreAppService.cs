@@ -82,7 +82,7 @@ namespace QuaviNia.XTime.Store.User
                 null,
                 null,
                 null,
-                input.Phone,
+                input.Phone.Trim(),
                 null,
                 null,
                 null,
@@ -103,7 +103,7 @@ namespace QuaviNia.XTime.Store.User
 
             string email = GuidGenerator.Create().ToString() + "@abc.com";
             user = new IdentityUser(GuidGenerator.Create(), GuidGenerator.Create().ToString(), email, CurrentTenant.Id);
-            user.SetPhoneNumber(input.Phone, true);
+            user.SetPhoneNumber(input.Phone.Trim(), true);
 
             //给门店用户赋予门店用户的权限
             IEnumerable<IdentityRole> role = (await _roleRepository.GetListAsync().ConfigureAwait(false)).Where(s => s.Name.ToLower() == "StoreManager".ToLower());

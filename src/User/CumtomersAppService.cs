@@ -70,9 +70,9 @@ namespace QuaviNia.XTime.Store.User
 
                 return response;
             }
-            catch (Exception)
+            catch (Exception ex) when (ex is not Volo.Abp.BusinessException)
             {
-                throw new Volo.Abp.UserFriendlyException("GetCurrentCumtomerAsync", logLevel: Microsoft.Extensions.Logging.LogLevel.Warning);
+                throw new Volo.Abp.UserFriendlyException("GetCurrentCumtomerAsync", innerException: ex, logLevel: Microsoft.Extensions.Logging.LogLevel.Warning);
             }
         }
     }

@@ -62,9 +62,9 @@ namespace QuaviNia.XTime.Store.User
                 response = ObjectMapper.Map<StaffInfos, StaffInfosDto>(model);
                 return response;
             }
-            catch (Exception)
+            catch (Exception ex) when (ex is not BusinessException)
             {
-                throw new UserFriendlyException(nameof(StaffInfos));
+                throw new UserFriendlyException(nameof(StaffInfos), innerException: ex);
             }
         }
 
@@ -94,9 +94,8 @@ namespace QuaviNia.XTime.Store.User
                 // Counted before paging so the total reflects every matching row, not just the
                 // returned page.
                 var count = query.Count();
-                // No ordering is applied before PageBy, so row order across pages is whatever the
-                // database returns.
-                var list = query.PageBy(requestDto).ToList();
+                // Ordered by Sort, then id, before PageBy, so pages neither repeat nor skip rows.
+                var list = query.OrderBy(x => x.Sort).ThenBy(x => x.Id).PageBy(requestDto).ToList();
                 var dtos = ObjectMapper.Map<List<StaffInfos>, List<StaffInfosPageDto>>(list);
                 response = new PagedResultDto<StaffInfosPageDto>(count, dtos);
                 return response;
@@ -181,9 +180,9 @@ namespace QuaviNia.XTime.Store.User
                 response = ObjectMapper.Map<StaffInfos, StaffInfosUpdateResponseDto>(staffInfo);
                 return response;
             }
-            catch (Exception)
+            catch (Exception ex) when (ex is not BusinessException)
             {
-                throw new UserFriendlyException(nameof(UpdateAsync));
+                throw new UserFriendlyException(nameof(UpdateAsync), innerException: ex);
             }
         }
 
@@ -196,9 +195,9 @@ namespace QuaviNia.XTime.Store.User
             {
                 await _staffInfosRepository.DeleteAsync(id).ConfigureAwait(false);
             }
-            catch (Exception)
+            catch (Exception ex) when (ex is not BusinessException)
             {
-                throw new UserFriendlyException(nameof(DeleteAsync));
+                throw new UserFriendlyException(nameof(DeleteAsync), innerException: ex);
             }
         }
     }

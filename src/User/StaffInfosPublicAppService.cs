@@ -51,9 +51,9 @@ namespace QuaviNia.XTime.Store.User
 
                 return ObjectMapper.Map<StaffInfos, StaffInfosDto>(model);
             }
-            catch (Exception)
+            catch (Exception ex) when (ex is not BusinessException)
             {
-                throw new UserFriendlyException(nameof(StaffInfos));
+                throw new UserFriendlyException(nameof(StaffInfos), innerException: ex);
             }
         }
 
@@ -77,7 +77,7 @@ namespace QuaviNia.XTime.Store.User
 
                 // Total is counted before paging so the client can compute the number of pages.
                 var count = query.Count();
-                var list = query.PageBy(requestDto).ToList();
+                var list = query.OrderBy(x => x.Sort).ThenBy(x => x.Id).PageBy(requestDto).ToList();
                 var dtos = ObjectMapper.Map<List<StaffInfos>, List<StaffInfosPageDto>>(list);
                 return new PagedResultDto<StaffInfosPageDto>(count, dtos);
             }

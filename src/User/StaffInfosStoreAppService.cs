@@ -67,9 +67,9 @@ namespace QuaviNia.XTime.Store.User
                 response = ObjectMapper.Map<StaffInfos, StaffInfosDto>(model);
                 return response;
             }
-            catch (Exception)
+            catch (Exception ex) when (ex is not BusinessException)
             {
-                throw new UserFriendlyException(nameof(StaffInfos));
+                throw new UserFriendlyException(nameof(StaffInfos), innerException: ex);
             }
         }
 
@@ -102,7 +102,7 @@ namespace QuaviNia.XTime.Store.User
                 // Counted before paging so the total covers all matching rows of the caller's
                 // store.
                 var count = query.Count();
-                var list = query.PageBy(requestDto).ToList();
+                var list = query.OrderBy(x => x.Sort).ThenBy(x => x.Id).PageBy(requestDto).ToList();
                 var dtos = ObjectMapper.Map<List<StaffInfos>, List<StaffInfosPageDto>>(list);
                 response = new PagedResultDto<StaffInfosPageDto>(count, dtos);
                 return response;
@@ -197,9 +197,9 @@ namespace QuaviNia.XTime.Store.User
                 response = ObjectMapper.Map<StaffInfos, StaffInfosUpdateResponseDto>(staffInfo);
                 return response;
             }
-            catch (Exception)
+            catch (Exception ex) when (ex is not BusinessException)
             {
-                throw new UserFriendlyException(nameof(UpdateAsync));
+                throw new UserFriendlyException(nameof(UpdateAsync), innerException: ex);
             }
         }
 
@@ -223,9 +223,9 @@ namespace QuaviNia.XTime.Store.User
 
                 await _staffInfosRepository.DeleteAsync(info).ConfigureAwait(false);
             }
-            catch (Exception)
+            catch (Exception ex) when (ex is not BusinessException)
             {
-                throw new UserFriendlyException(nameof(DeleteAsync));
+                throw new UserFriendlyException(nameof(DeleteAsync), innerException: ex);
             }
         }
     }

@@ -249,7 +249,8 @@ namespace Volo.Abp.AspNetCore.Mvc
                 IBusinessException or IUserFriendlyException or AbpValidationException or ArgumentException => 400,
                 _ => 500
             };
-            if (status == 500) logger.LogError(exception, "Unhandled error");
+            // As ABP, every handled error is logged with its cause: a 500 as an error, the rest as warnings.
+            logger.Log(status == 500 ? LogLevel.Error : LogLevel.Warning, exception, status == 500 ? "Unhandled error" : exception.Message);
             var message = exception is IUserFriendlyException or IBusinessException or AbpAuthorizationException or EntityNotFoundException or ArgumentException or IHasHttpStatusCode or AbpValidationException
                 ? exception.Message
                 : "An internal error occurred during your request!";
