@@ -113,7 +113,7 @@ public class AppointmentTests(HostFixture host) : IClassFixture<HostFixture>
     }
 
     [Fact]
-    public async Task AdminInsertSkipsAnExistingCodeAndRejectsForeignAttributes()
+    public async Task AdminInsertSkipsACodeInTheStoreOrBatchAndRejectsForeignAttributes()
     {
         var w = await SeedAsync();
         await SkusAsync(w);
@@ -122,6 +122,9 @@ public class AppointmentTests(HostFixture host) : IClassFixture<HostFixture>
         Assert.Equal(2, (await GetJson(Staff(w), $"{Admin}/page?ChannelId={w.Channel}")).GetProperty("totalCount").GetInt32());
 
         var other = await SeedAsync();
+        var sameCode = await Staff(other).PostAsJsonAsync(Admin, new { storeId = other.Store, data = new[] { new { attributes = new[] { other.A60, other.Vip }, title = "VIP", status = 1 }, new { attributes = new[] { other.A60 }, title = "Plain", status = 1 } } });
+        Assert.Equal(HttpStatusCode.OK, sameCode.StatusCode);
+        Assert.Equal(1, (await GetJson(Staff(other), $"{Admin}/page?ChannelId={other.Channel}")).GetProperty("totalCount").GetInt32());
         var foreign = await Staff(w).PostAsJsonAsync(Admin, new { storeId = w.Store, data = new[] { new { attributes = new[] { other.A60 }, title = "X" } } });
         Assert.Equal("XTime:ParameterValueError", (await Error(foreign, HttpStatusCode.BadRequest)).Error.Code);
         var empty = await Staff(w).PostAsJsonAsync(Admin, new { storeId = w.Store, data = Array.Empty<object>() });
@@ -139,6 +142,7 @@ public class AppointmentTests(HostFixture host) : IClassFixture<HostFixture>
         Assert.Equal("Lotus Spa", first.GetProperty("items")[0].GetProperty("store").GetProperty("name").GetString());
         Assert.Equal(sku90, Id((await GetJson(Staff(w), $"{Admin}/page?ChannelId={w.Channel}&PageIndex=2&PageSize=1")).GetProperty("items")[0]));
         Assert.Equal(sku90, Id((await GetJson(Staff(w), $"{Admin}/page?ChannelId={w.Channel}&Attributes={w.A90}")).GetProperty("items").EnumerateArray().Single()));
+        Assert.Equal(0, (await GetJson(Staff(w), $"{Admin}/page?ChannelId={w.Channel}&Attributes={Guid.NewGuid()}")).GetProperty("totalCount").GetInt32());
         Assert.Equal(sku60, Id((await GetJson(Staff(w), $"{Admin}/page?ChannelId={w.Channel}&CategoryId={w.SiteCategory}")).GetProperty("items").EnumerateArray().Single()));
         Assert.Equal(sku90, Id((await GetJson(Staff(w), $"{Admin}/page?ChannelId={w.Channel}&Keyword=90")).GetProperty("items").EnumerateArray().Single()));
     }
@@ -279,17 +283,19 @@ public class AppointmentTests(HostFixture host) : IClassFixture<HostFixture>
     }
 
     [Fact]
-    public async Task CustomerPagesOnlyOwnOrders()
+    public async Task CustomerPagesOnlyOwnOrdersNewestFirst()
     {
         var w = await SeedAsync();
         var (sku60, sku90) = await SkusAsync(w);
         var customer = host.Client(Guid.NewGuid());
-        await BookAsync(customer, sku60);
-        await BookAsync(customer, sku90);
+        var older = await BookAsync(customer, sku60);
+        var newer = await BookAsync(customer, sku90);
         await BookAsync(host.Client(Guid.NewGuid()), sku90);
         var page = await GetJson(customer, $"{Orders}/page?MaxResultCount=1");
         Assert.Equal(2, page.GetProperty("totalCount").GetInt32());
         Assert.Equal("Lotus Spa", page.GetProperty("items")[0].GetProperty("store").GetProperty("name").GetString());
+        Assert.Equal(newer, Id(page.GetProperty("items")[0]));
+        Assert.Equal(older, Id((await GetJson(customer, $"{Orders}/page?MaxResultCount=1&SkipCount=1")).GetProperty("items")[0]));
     }
 
     [Fact]

@@ -96,8 +96,8 @@ public class AppointmentOrdersAppService : StoreAppService,
         //Get the total count
         long totalCount = query.LongCount();
 
-        //Paging
-        query = ApplyPaging(query, input);
+        //Newest first, then paging
+        query = ApplyPaging(query.OrderByDescending(x => x.AppointmentOrders.CreationTime), input);
 
         //Execute the query and get the items
         var result = query.ToList();

@@ -135,11 +135,11 @@ namespace QuaviNia.XTime.Store.Appointment
                 var orderedAttributes = attributeList
                     .Where(s => x.Attributes.Contains(s.Attribute.Id))
                     .OrderByDescending(s => s.Category.Sort)
-                    .OrderByDescending(s => s.Attribute.Sort)
+                    .ThenByDescending(s => s.Attribute.Sort)
                     .ToList();
 
                 if (orderedAttributes.Count != x.Attributes.Count)
-                    return;
+                    throw new ParameterValueErrorException(nameof(AppointmentSKUsCreateDtoData.Attributes));
                 //获取编码
                 var attributeCodes = orderedAttributes
                     .Where(s => s.Category.Type == AppointmentCategoriesType.Spec)
@@ -157,9 +157,9 @@ namespace QuaviNia.XTime.Store.Appointment
                         s.Code == code);
 
                 // The store plus the code identifies a variant, so a combination that already
-                // exists in this store is skipped. The batch still goes on to the next
-                // combination.
-                if (sku != null) continue;
+                // exists in this store, or earlier in this batch, is skipped. The batch still goes
+                // on to the next combination.
+                if (sku != null || skus.Any(s => s.Code == code)) continue;
 
                 //创建SKU
                 var newSKU = await _appointmentSKUsManager.CreateAsync(
@@ -184,11 +184,11 @@ namespace QuaviNia.XTime.Store.Appointment
                     false,
                     0);
 
-                x.Attributes.ForEach(async s =>
+                foreach (var s in x.Attributes)
                 {
                     skuAttributes.Add(await _appointmentSKUAttributesManager
                         .Create(CurrentTenant.Id, store.Id, newSKU.Id, s));
-                });
+                }
 
                 skus.Add(newSKU);
                 // Exactly one info row is created per new SKU. It holds the description and is
@@ -257,10 +257,7 @@ namespace QuaviNia.XTime.Store.Appointment
                 var skuIds = appointmentSKUAttributes
                     .Where(x => input.Attributes.Contains(x.AttributeId)).Select(x => x.SKUId)
                     .ToList();
-                if (skuIds.Any())
-                {
-                    baseQuery = baseQuery.Where(x => skuIds.Contains(x.appointmentSKUs.Id));
-                }
+                baseQuery = baseQuery.Where(x => skuIds.Contains(x.appointmentSKUs.Id));
             }
 
             if (input.CategoryId != null && input.CategoryId != Guid.Empty)
