@@ -76,8 +76,8 @@ namespace QuaviNia.XTime.Store.Article
 					}).ConfigureAwait(false);
                 }
 
-                // Returning inside the using block disposes the unit without calling CompleteAsync
-                // on it.
+                // The unit is completed before the using block disposes it, so its writes are kept.
+                await uow.CompleteAsync().ConfigureAwait(false);
                 return response;
             }
 
