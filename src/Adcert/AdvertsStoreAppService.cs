@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Linq.Dynamic.Core;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authorization;
 using Volo.Abp;
@@ -132,10 +133,14 @@ namespace QuaviNia.XTime.Store.Adcert
             {
                 throw new BusinessException("Store");
             }
-            // Unlike select and delete, the response status is not checked here; response.Data is
-            // returned whatever the outcome.
+            // As in select and delete, a non-success response from the site service is an error.
             var response = await _advertsAdminAppService.UpdateAsync(id, input);
-            return response.Data;
+            if(response.Status== ResponseStatus.Success)
+            {
+                return response.Data;
+            }
+            else
+             throw new BusinessException("Store");
 
         }
 
@@ -156,9 +161,11 @@ namespace QuaviNia.XTime.Store.Adcert
             if(response.Status== ResponseStatus.Success)
             {
                 // The link row is written only after the site service reports success, so a failed
-                // insert leaves no store record; on failure response.Data is still returned as is.
+                // insert leaves no store record and is reported as an error.
                 await _storeAdvertsRepository.InsertAsync(new Advert.Adverts(CurrentTenant.Id, storeUser.StoreId, response.Data.Id));
             }
+            else
+             throw new BusinessException("Store");
 
             return response.Data;
 
@@ -177,8 +184,8 @@ namespace QuaviNia.XTime.Store.Adcert
             {
                 throw new BusinessException("StoreUser");
             }
-            // Only skip, take and sorting are copied; Sorting is carried but the query below never
-            // applies it, so page order is whatever the database returns.
+            // Only skip, take and sorting are copied. Sorting is a dynamic LINQ string such as
+            // "Name asc"; without it the order falls back to newest Id first.
             PagedAndSortedResultRequestDto pagedAndSorted = new()
             {
                 SkipCount = input.SkipCount,
@@ -196,7 +203,7 @@ namespace QuaviNia.XTime.Store.Adcert
 
             // PageBy runs before the count, so TotalCount is the size of the whole filtered set,
             // not of the page; both run as separate queries against the same join.
-            var list = query3.PageBy(pagedAndSorted.SkipCount, pagedAndSorted.MaxResultCount).ToList();
+            var list = query3.OrderBy(pagedAndSorted.Sorting ?? "Id desc").PageBy(pagedAndSorted.SkipCount, pagedAndSorted.MaxResultCount).ToList();
 
             var totalCount= query3.LongCount();
 
