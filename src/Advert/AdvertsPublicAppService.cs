@@ -49,6 +49,7 @@ namespace QuaviNia.XTime.Store.Advert
             // or empty DeleteIdentifer maps to false, and any other text, including whitespace,
             // maps to true.
             var list = query
+                .OrderByDescending(b => b.Id)
                 .Skip(storeInput.SkipCount)
                 .Take(storeInput.MaxResultCount)
                 .ToList()

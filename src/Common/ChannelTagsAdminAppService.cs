@@ -90,8 +90,9 @@ namespace QuaviNia.XTime.Store.Common
             {
                 List<ChannelTags> existList = new List<ChannelTags>();
 
-                // Tags are not de-duplicated here, so a tag listed twice is decremented twice.
-                foreach (ChannelTagsDeleteDtoTag item in input.Tags)
+                // Duplicate tag ids are collapsed, as on insert, so a tag listed twice is
+                // decremented once.
+                foreach (ChannelTagsDeleteDtoTag item in input.Tags.DistinctBy(x => x.Id))
                 {
                     ChannelTags exist = await _channelTagsRepository.FirstOrDefaultAsync(x => x.TagId == item.Id && x.StoreId == input.StoreId && x.ChannelId == input.ChannelId).ConfigureAwait(false);
 
